@@ -993,7 +993,7 @@ namespace BelneLia.Hydraulics.Composition
             RegistryKey key = null;
             string pathName = "";
             string ptrTmp = "";
-            Version ver = typeof(DynamicSolver).Assembly.GetName().Version;
+            Version ver = typeof(CompositionSolver).Assembly.GetName().Version;
             string strVersion = ver.Major.ToString() + "." + ver.Minor.ToString();
             key = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"SOFTWARE\BelneLia\AOS\" + strVersion);
             if (key != null)

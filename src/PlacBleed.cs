@@ -11,7 +11,7 @@ namespace BelneLia.Hydraulics.Composition
     /// All behaviour is inherited from UnitOpPlac.
     /// </summary>
     [ComVisible(false)]
-	public class PlacBleed : UnitOpPlac,IPlacBleed
+	public abstract class PlacBleed : UnitOpPlac,IPlacBleed
 	{
 	}
 }

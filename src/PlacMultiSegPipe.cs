@@ -1,7 +1,7 @@
 using System;
 using System.Runtime.InteropServices;
 
-using AHResources;
+using BelneLia.Hydraulics.AHResources;
 using BelneLia.Hydraulics.Data;
 using BelneLia.Hydraulics.Framework;
 using BelneLia.Hydraulics.SolversInterfaces;

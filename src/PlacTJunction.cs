@@ -7,6 +7,7 @@ using BelneLia.Hydraulics.PropertyUtilities;
 using BelneLia.Hydraulics.SolversInterfaces;
 using System;
 using System.Runtime.InteropServices;
+using Swage = BelneLia.Hydraulics.PipeFittingServer.Swage;
 
 namespace BelneLia.Hydraulics.Composition
 {

@@ -295,7 +295,7 @@ namespace BelneLia.Hydraulics.Composition
 				if (myUnitOp.IsPortActive(iPortBC))
 				{
 					IUnitOp tmpConnectedUnitOp = null;
-					base.UnitOp.GetConnectedUnitOp(iPortBC, out tmpConnectedUnitOp);
+					base.UnitOp.GetConnectedUnitOp(iPortBC, ref tmpConnectedUnitOp);
 					if (tmpConnectedUnitOp != null)
 					{
                         RestoreConnection(tmpConnectedUnitOp.SolverUnitOp as UnitOpPlac);

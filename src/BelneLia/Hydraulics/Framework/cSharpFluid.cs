@@ -1,4 +1,4 @@
-using AHResources;
+using BelneLia.Hydraulics.AHResources;
 
 namespace BelneLia.Hydraulics.Framework {
 
