@@ -2158,7 +2158,6 @@ namespace BelneLia.Hydraulics.Composition
                     counter = 0;
                     while (counter < this.mActiveUnitOps[num2].PortCollection.Count)
                     {
-                        flag = true;
                         if (this.mActiveUnitOps[num2].IsPortActive(counter))
                         {
                             // The phase count from the stream is raised by one, so phase IDs 0
