@@ -4,6 +4,10 @@ using BelneLia.Hydraulics.Framework;
 using BelneLia.Hydraulics.PropertyUtilities;
 using Xunit;
 
+// The native store hands out its first free slot, so solvers of parallel tests could take a slot
+// another test has just freed.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Composition.Tests
 {
     /// <summary>
