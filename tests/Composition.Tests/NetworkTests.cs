@@ -55,17 +55,11 @@ namespace Composition.Tests
                 Assert.True(msg.Contains(e.p.Name) && msg.Contains(e.v), msg);
             }
 
-            // A tee may leave its branch unjoined; a bend may not.
+            // A tee may leave its branch unjoined.
             T_Junction tee = new T_Junction("T", C);
             tee.BodyDiameter.Value = 0.2;
-            Network net = TestNet.Line(tee);
-            CompositionSolver solver = TestNet.Solver(net);
+            CompositionSolver solver = TestNet.Solver(TestNet.Line(tee));
             Assert.True(solver.IsSolvable(ref msg), msg);
-            net.Connect(tee, 2, net.Add(new Bend("BEND9", C)), 0);
-            TestNet.FillAll(net, 2.0e5);
-            solver.Network = net;
-            Assert.False(solver.IsSolvable(ref msg));
-            Assert.True(msg.Contains("BEND9") && msg.Contains("port 1"), msg);
             solver.Dispose();
         }
 

@@ -103,7 +103,7 @@ namespace Composition.Tests
 
             Assert.Equal(string.Format(Resources.MethodFailed, "FSolve"), e.Message);
             string status = ((StringProperty)solver.solverStatus[0]).Value;
-            Assert.StartsWith(Resources.ErrorCode + "3, ", status);
+            Assert.Equal(Resources.ErrorCode + "3, Global store slot not in use", status);
             Assert.Equal(status, e.InnerException.Message);
         }
     }

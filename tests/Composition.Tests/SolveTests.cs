@@ -26,7 +26,7 @@ namespace Composition.Tests
             TestNet.FillAll(open, 2.0e5);
             solver.Network = open;
             Assert.False(solver.IsSolvable(ref message));
-            Assert.Contains("P", message.Substring(string.Format(Resources.MethodFailedWithException, "DynamicSolver.IsSolvable").Length));
+            Assert.Equal(string.Format(Resources.MethodFailedWithException, "DynamicSolver.IsSolvable") + "Unit op P: port 1 is not connected.", message);
 
             PipeSegment bad = TestNet.Pipe("Q");
             solver.Network = TestNet.Line(bad);
