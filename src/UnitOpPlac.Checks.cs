@@ -1,11 +1,9 @@
 using System;
-using System.Xml;
 
 using BelneLia.Hydraulics.Data;
 using BelneLia.Hydraulics.Dynamic;
 using BelneLia.Hydraulics.Framework;
 using BelneLia.Hydraulics.PropertyUtilities;
-using BelneLia.Hydraulics.SolversInterfaces;
 using System.Runtime.InteropServices;
 
 namespace BelneLia.Hydraulics.Composition
