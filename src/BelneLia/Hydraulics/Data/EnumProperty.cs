@@ -29,11 +29,7 @@ namespace BelneLia.Hydraulics.Data
             }
             set
             {
-                if (this.mValue != value)
-                {
-                    this.mValue = value;
-                    this.OnValueChanged(value);
-                }
+                this.ChangeValue(ref this.mValue, value, value);
             }
         }
     }

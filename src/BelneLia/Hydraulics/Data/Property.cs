@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+
 namespace BelneLia.Hydraulics.Data
 {
     /// <summary>
@@ -49,10 +51,15 @@ namespace BelneLia.Hydraulics.Data
         /// without end.</summary>
         public event ValueChangeHandler AfterValueChanged;
 
-        /// <summary>Raises AfterValueChanged with this property as sender.</summary>
-        protected void OnValueChanged(double value)
+        /// <summary>Stores value in field and, when that is a change, raises AfterValueChanged with
+        /// this property as sender and the value as a number.</summary>
+        protected void ChangeValue<T>(ref T field, T value, double number)
         {
-            this.AfterValueChanged?.Invoke(this, value);
+            if (!EqualityComparer<T>.Default.Equals(field, value))
+            {
+                field = value;
+                this.AfterValueChanged?.Invoke(this, number);
+            }
         }
     }
 }
