@@ -71,7 +71,7 @@ namespace BelneLia.Hydraulics.Composition
         private Property lclFXALPHA;
         private Property lclGasLiftID;
         private int lclGSindex;
-        private bool mDisposed;
+        private bool mDisposed = true;
         private Property lclCompMode;
         private Property lclRelaxFactor;
         private Property lclCompTcrit;
@@ -133,6 +133,7 @@ namespace BelneLia.Hydraulics.Composition
                 this.LocalCopyOfPlacData = new FPlac(1);
                 this.LocalCopyOfPlacData.lclNPHASE = this.PhasesSupported;
                 this.LocalCopyOfPlacData.lclCompMode = 1;
+                this.LocalCopyOfPlacData.lclTRANSI = 2;
                 this.LocalCopyOfPlacData.lclIPHASE = 0;
                 // -32767 marks the component count as not yet known, and IsSolvable fills it in
                 // from the inlet streams.
@@ -390,6 +391,7 @@ namespace BelneLia.Hydraulics.Composition
                 this.propertyCollection.Add(this.lclRECINT);
                 this.propertyCollection[18].Description = AHResources.Resources.AutomaticRecoveryIncreasePeriod;
                 prop = (RealProperty)this.propertyCollection[18];
+                prop.AfterValueChanged += new ValueChangeHandler(this.setRECINT);
                 prop.Value = 10.0;
                 prop.UBound = 100.0;
                 prop.LBound = 1.0;
@@ -639,6 +641,10 @@ namespace BelneLia.Hydraulics.Composition
         protected virtual void Dispose(bool disposing)
         {
             int hr = 0;
+            if (this.mDisposed)
+            {
+                return;
+            }
             AHD_DEALLOCATE(ref this.lclGSindex, ref hr);
             if (hr != 0)
             {
@@ -839,10 +845,13 @@ namespace BelneLia.Hydraulics.Composition
             this.WallFrictionModel = thisProp.Value;
         }
 
-        /// <summary>
-        /// This handler writes lclRECINT through AutomaticRecovery, not lclNADINT.
-        /// </summary>
         private void setNADINT(object o, double d)
+        {
+            RealProperty thisProp = o as RealProperty;
+            this.AutomaticSnapShotInterval = (int)thisProp.Value;
+        }
+
+        private void setRECINT(object o, double d)
         {
             RealProperty thisProp = o as RealProperty;
             this.AutomaticRecovery = thisProp.Value;
@@ -999,26 +1008,31 @@ namespace BelneLia.Hydraulics.Composition
             if (key != null)
             {
                 pathName = key.GetValue("AOSTOP").ToString() + @"\bin";
+                key.Close();
             }
             key = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"SOFTWARE\BelneLia\AMSystem\" + strVersion + @"\Dir");
             if (key != null)
             {
                 pathName = pathName + ";" + key.GetValue("bin").ToString();
+                key.Close();
             }
             key = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"SOFTWARE\BelneLia\APrSystem\" + strVersion + @"\aplus");
             if (key != null)
             {
                 pathName = pathName + ";" + key.GetValue("asptop").ToString() + @"\xeq";
+                key.Close();
             }
             key = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"SOFTWARE\BelneLia\Aspen Properties\" + strVersion + @"\aplus");
             if (key != null)
             {
                 pathName = pathName + ";" + key.GetValue("asptop").ToString() + @"\xeq";
+                key.Close();
             }
             key = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"SOFTWARE\BelneLia\OOMF\" + strVersion);
             if (key != null)
             {
                 pathName = pathName + ";" + key.GetValue("OOMFTOP").ToString() + @"\xeq";
+                key.Close();
             }
             if (pathName.Length > 0)
             {
@@ -1241,10 +1255,7 @@ namespace BelneLia.Hydraulics.Composition
             }
             set
             {
-                RealProperty thisProp = new RealProperty(value);
-                thisProp.LBound = 0.0;
-                thisProp.UBound = 10000000000.0;
-                this.lclCSPRES = thisProp;
+                ((RealProperty)this.lclCSPRES).Value = value;
             }
         }
 
@@ -1256,10 +1267,7 @@ namespace BelneLia.Hydraulics.Composition
             }
             set
             {
-                RealProperty thisProp = new RealProperty(value);
-                thisProp.LBound = 0.0;
-                thisProp.UBound = 1273.15;
-                this.lclCSTEMP = thisProp;
+                ((RealProperty)this.lclCSTEMP).Value = value;
             }
         }
 
@@ -1288,10 +1296,7 @@ namespace BelneLia.Hydraulics.Composition
             }
             set
             {
-                RealProperty thisProp = new RealProperty(value);
-                thisProp.LBound = 0.005;
-                thisProp.UBound = 1.0;
-                this.lclFXALPHA = thisProp;
+                ((RealProperty)this.lclFXALPHA).Value = value;
             }
         }
 
@@ -1822,8 +1827,8 @@ namespace BelneLia.Hydraulics.Composition
                             gchMixS[count][lclPlacOffset].Free();
                             gchBndryCondPress[count][lclPlacOffset].Free();
                             gchGeom[count][lclPlacOffset].Free();
-                            lclPlacOffset += 1;
                         }
+                        lclPlacOffset += 1;
                     }
                     count += 1;
                 }

@@ -114,6 +114,7 @@ namespace BelneLia.Hydraulics.Composition
             {
                 this.mSpecificType.Value = toCopy.UnitOpSolverType.Value;
                 this.SetSpecificProperties();
+                this.BuildDataProperties();
             }
             Properties toCopyProperties = toCopy.UnitOpSolverData as Properties;
             for (int i = 0; i < toCopyProperties.Count; i++)
@@ -154,11 +155,11 @@ namespace BelneLia.Hydraulics.Composition
                         // value unchanged.
                         if (freePropDesc == spProp.Description)
                         {
-                            if (freeProp.Type == PropertyType.PROP_TYPE_REAL)
+                            if (freeProp.Type == PropertyType.PROP_TYPE_REAL && spProp is RealProperty)
                             {
                                 (spProp as RealProperty).Value = (freeProp as RealProperty).Value;
                             }
-                            else if (freeProp.Type == PropertyType.PROP_TYPE_INTEGER)
+                            else if (freeProp.Type == PropertyType.PROP_TYPE_INTEGER && spProp is IntegerProperty)
                             {
                                 (spProp as IntegerProperty).Value = (freeProp as IntegerProperty).Value;
                             }

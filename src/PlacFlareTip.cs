@@ -31,8 +31,8 @@ namespace BelneLia.Hydraulics.Composition
             int[] iEnum = new int[iPressDropCnt];
             SpecificProperty.EnumValues myCorrSelection = new SpecificProperty.EnumValues();
             tmpstr[0] = AHResources.Resources.PressureCurveCalc;
-            tmpstr[1] = AHResources.Resources.FFTotal;
-            tmpstr[2] = AHResources.Resources.FFStatic;
+            tmpstr[1] = AHResources.Resources.FFStatic;
+            tmpstr[2] = AHResources.Resources.FFTotal;
             iEnum = new int[iPressDropCnt];
              //These numbers must match the following PF enums (see "FlareTip.cs" in project "PipeFittingServer"):  
             //15 = MethodType.FittingData,    16 = MethodType.UserTotalF,     17 = MethodType.UserStaticF,  

@@ -217,7 +217,7 @@ namespace BelneLia.Hydraulics.Composition
                         first = true;
                         // Insulation counts as dirty when any odd grid entry's ambient temperature
                         // differs from the stored point it was cloned from.
-                        if (AmbientTemperatureOfFirstPoint !=
+                        if (UnitOp.PointValues[iPointValue].Insulation.ExternalTemperature.Value !=
                             AmbientTemperatureOfPipePoint)
                         {
                             return true;
@@ -257,7 +257,7 @@ namespace BelneLia.Hydraulics.Composition
             }
             catch (Exception ex)
             {
-                string err = ex.Message;
+                throw new Exception(String.Format(AHResources.Resources.MethodFailed, "PlacPipeSegment.RestoreFortrandata"), ex);
             }
 
         }

@@ -210,9 +210,7 @@ namespace BelneLia.Hydraulics.Composition
             }
             catch (Exception ex)
             {
-                // Any exception is caught here and only its message kept, so a failed restore does
-                // not reach the caller.
-                String strMsg = ex.Message;
+                throw new Exception(String.Format(AHResources.Resources.MethodFailed, "PlacSource.RestoreFortrandata"), ex);
             }
         }
     }

@@ -170,6 +170,7 @@ namespace Composition.Tests
             {
                 a.CopyProperties(from);
                 Assert.Equal(3, a.UnitOpSolverType.Value);
+                Assert.Equal(100.0, ((RealProperty)a.UnitOpSolverData.GetItem(1)).Value);
             }).Roughness, 5);
         }
     }

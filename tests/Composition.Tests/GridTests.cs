@@ -112,6 +112,10 @@ namespace Composition.Tests
             Assert.Equal(new[] { 20.0, 1e-5, 800.0, 1e-3, 0.5, 1.0, 3.0e5 }, new[] { g.Density, g.Viscosity, l.Density, l.Viscosity, l.mHoldUp, l.FlowRate, l.Pressure });
             Assert.Equal(0.9, f.GetComponentMoleFractions(2, 1));
             Assert.Equal(2, f.GetNumberPhases());
+            Assert.Equal(0.5 * 20.0 + 0.5 * 800.0, f.GetMixtureDensity());
+            f.SetNumberOfPhases(2);
+            f.CopyUtilityStream(s);
+            Assert.Equal(0.9, f.GetComponentMoleFractions(2, 1));
         }
 
         [Theory]
@@ -132,6 +136,7 @@ namespace Composition.Tests
                 Assert.Equal(new[] { 3.0e5, 300.0, 20.0, on, 4.0 * on, on }, new[] { p.Pressure, p.Temperature, p.Density, p.mHoldUp, p.Velocity, p.FlowRate });
             }
             Assert.Equal(1, f.GetNumberPhases());
+            Assert.Equal(20.0, f.GetMixtureDensity());
         }
 
         [Theory]

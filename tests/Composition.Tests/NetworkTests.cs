@@ -121,6 +121,25 @@ namespace Composition.Tests
             second.Dispose();
         }
 
+        [Fact]
+        public void OnlyANewAmbientTemperatureRebuildsThePipeGrid()
+        {
+            PipeSegment pipe = TestNet.Pipe("P");
+            CompositionSolver solver = TestNet.Solver(TestNet.Line(pipe));
+            for (int i = 0; i < 3; i++)
+            {
+                pipe.PointValues[i].Insulation.ExternalTemperature.Value = 280.0 + i;
+            }
+            TestNet.Step(solver);
+            CUOH grid = TestNet.Adapter(pipe).ComputationalDomain;
+            solver.Solve();
+            Assert.Same(grid, TestNet.Adapter(pipe).ComputationalDomain);
+            pipe.PointValues[2].Insulation.ExternalTemperature.Value = 290.0;
+            solver.Solve();
+            Assert.NotSame(grid, TestNet.Adapter(pipe).ComputationalDomain);
+            solver.Dispose();
+        }
+
         private static HydraulicPhase Ph(IFlowStream s, int i)
         {
             return (HydraulicPhase)s.GetPhaseByID(i);

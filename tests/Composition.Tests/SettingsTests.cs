@@ -25,6 +25,11 @@ namespace Composition.Tests
             Assert.Equal(0.00001, dtmax.LBound);
             Assert.Equal(Resources.DynamicInit, settings.GetItem(25).Description);
             Assert.Equal(Resources.CompositionalCompositionCriteria, settings.GetItem(34).Description);
+            Assert.Equal(((EnumProperty)settings.GetItem(12)).Value, solver.CoolDownOption);
+            TestNet.Setting(solver, 0).Value = 50.0;
+            TestNet.Setting(solver, 18).Value = 20.0;
+            Assert.Equal(50, solver.AutomaticSnapShotInterval);
+            Assert.Equal(20.0, solver.AutomaticRecovery);
             solver.Dispose();
         }
 
@@ -61,6 +66,8 @@ namespace Composition.Tests
             Assert.False(solver.IsInitialised);
             Assert.True(solver.NetworkDirty);
             Assert.True(pipe.SolverUnitOp.UnitOpDirty);
+            solver.ColdStartTemperature = 310.0;
+            Assert.Equal(310.0, TestNet.Setting(solver, 28).Value);
             solver.Dispose();
         }
 
@@ -97,6 +104,7 @@ namespace Composition.Tests
             CompositionSolver solver = TestNet.Solver(TestNet.Line(TestNet.Pipe("P")));
             string message = "";
             Assert.True(solver.IsSolvable(ref message), message);
+            solver.Dispose();
             solver.Dispose();
 
             Exception e = Assert.Throws<Exception>(() => solver.Solve());

@@ -489,9 +489,11 @@ namespace BelneLia.Hydraulics.Framework {
 			while(JJ<NumberOfPhase);
 			this.MyFluidNested.SetNumberOfPhases(NumberOfPhase);
 			this.MyFluidNested.SetStatus(0);
-			// Only the mole-fraction component array is reset. The mass fractions and all pinned
-			// handles are left as they were.
+			// The mole-fraction component array is reset and the fraction pins are released, so the
+			// next CopyUtilityStream rebuilds and re-pins all fraction data.
 			this.ComponentIndex = new BelneLia.Hydraulics.Framework.cSharpFluid.component[NumberOfPhase];
+			this.GCCompFree();
+			this.GCCompMFree();
 			return;
 		}//F
 		//========================================================================================================
@@ -541,15 +543,9 @@ namespace BelneLia.Hydraulics.Framework {
 			double rhoMixture = 0.0;
 			for (int i = 0; i <= this.MyPhases.GetUpperBound(0); i++)
 			{
-				// Any phase with a hold-up below 1e-6, including zero, stops the whole sum with an
-				// exception rather than dividing.
-				if (this.MyPhases[i].mHoldUp < 0.000001) 
-				{
-					throw new System.Exception(Resources.DivideByZero);
-				}
-				// Each phase adds its density divided by its hold-up. For example, density 800 at
-				// hold-up 0.5 adds 1600.
-				rhoMixture = (((this.MyPhases[i].Density / this.MyPhases[i].mHoldUp)) + rhoMixture);
+				// Each phase adds its density weighted by its hold-up. For example, density 800 at
+				// hold-up 0.5 adds 400.
+				rhoMixture = (((this.MyPhases[i].Density * this.MyPhases[i].mHoldUp)) + rhoMixture);
 			}
 			return rhoMixture;
 		}//F
