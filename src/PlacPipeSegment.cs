@@ -199,7 +199,6 @@ namespace BelneLia.Hydraulics.Composition
             int iPointValue = 0;
             bool first = true;
             // The value -32767 only seeds the comparison and is overwritten before it is used.
-            double AmbientTemperatureOfFirstPoint = -32767;
             double AmbientTemperatureOfPipePoint = -32767;
             if (ComputationalDomain != null)
             {
@@ -207,7 +206,6 @@ namespace BelneLia.Hydraulics.Composition
                 {
                     if (first)
                     {
-                        AmbientTemperatureOfFirstPoint = UnitOp.PointValues[iPointValue].Insulation.ExternalTemperature.Value;
                         first = false;
                         iPointValue++;
                     }
