@@ -162,11 +162,11 @@ namespace BelneLia.Hydraulics.Composition
                 this.lclMXAUTO = new IntegerProperty();
                 this.propertyCollection.Add(this.lclMXAUTO);
                 this.propertyCollection[1].Description = AHResources.Resources.MaxAutoRecoveryAttempts;
-                IntegerProperty prop2 = (IntegerProperty)this.propertyCollection[1];
-                prop2.AfterValueChanged += new ValueChangeHandler(this.setMXAUTO);
-                prop2.Value = 10;
-                prop2.UBound = 100.0;
-                prop2.LBound = 1;
+                IntegerProperty intProp = (IntegerProperty)this.propertyCollection[1];
+                intProp.AfterValueChanged += new ValueChangeHandler(this.setMXAUTO);
+                intProp.Value = 10;
+                intProp.UBound = 100.0;
+                intProp.LBound = 1;
 
                 this.lclARFRCT = new RealProperty();
                 this.propertyCollection.Add(this.lclARFRCT);
@@ -198,11 +198,11 @@ namespace BelneLia.Hydraulics.Composition
                 this.lclOITMAX = new IntegerProperty();
                 this.propertyCollection.Add(this.lclOITMAX);
                 this.propertyCollection[5].Description = AHResources.Resources.MaxOuterLoopIter;
-                IntegerProperty prop3 = (IntegerProperty)this.propertyCollection[5];
-                prop3.AfterValueChanged += new ValueChangeHandler(this.setOITMAX);
-                prop3.Value = 10;
-                prop3.UBound = 10.0;
-                prop3.LBound = 1;
+                intProp = (IntegerProperty)this.propertyCollection[5];
+                intProp.AfterValueChanged += new ValueChangeHandler(this.setOITMAX);
+                intProp.Value = 10;
+                intProp.UBound = 10.0;
+                intProp.LBound = 1;
 
                 this.lclFIFG = new RealProperty();
                 this.propertyCollection.Add(this.lclFIFG);
@@ -233,10 +233,10 @@ namespace BelneLia.Hydraulics.Composition
 
                 thisEnumValues = new EnumValues();
                 count = 2;
-                thisDisplayValues = new string[count - 1 + 1];
+                thisDisplayValues = new string[count];
                 thisDisplayValues[0] = AHResources.Resources.HomogeneousLiquidPhase;
                 thisDisplayValues[1] = AHResources.Resources.DiscreteLiquidPhase;
-                thisStoredValues = new int[count - 1 + 1];
+                thisStoredValues = new int[count];
                 thisStoredValues[0] = 2;
                 thisStoredValues[1] = 3;
                 for (i = 0; i < count; i++)
@@ -250,10 +250,10 @@ namespace BelneLia.Hydraulics.Composition
 
                 thisEnumValues = new EnumValues();
                 count = 2;
-                thisDisplayValues = new string[count - 1 + 1];
+                thisDisplayValues = new string[count];
                 thisDisplayValues[0] = AHResources.Resources.OffTxt;
                 thisDisplayValues[1] = AHResources.Resources.CombinedPhase;
-                thisStoredValues = new int[count - 1 + 1];
+                thisStoredValues = new int[count];
                 thisStoredValues[0] = 0;
                 thisStoredValues[1] = 1;
                 for (i = 0; i < count; i++)
@@ -268,10 +268,10 @@ namespace BelneLia.Hydraulics.Composition
 
                 thisEnumValues = new EnumValues();
                 count = 2;
-                thisDisplayValues = new string[count - 1 + 1];
+                thisDisplayValues = new string[count];
                 thisDisplayValues[0] = AHResources.Resources.OffTxt;
                 thisDisplayValues[1] = AHResources.Resources.OnTxt;
-                thisStoredValues = new int[count - 1 + 1];
+                thisStoredValues = new int[count];
                 thisStoredValues[0] = 0;
                 thisStoredValues[1] = 1;
                 for (i = 0; i < count; i++)
@@ -285,7 +285,7 @@ namespace BelneLia.Hydraulics.Composition
 
                 thisEnumValues = new EnumValues();
                 // count still holds 2 from the previous block, so both entries are added.
-                thisDisplayValues = new string[count - 1 + 1];
+                thisDisplayValues = new string[count];
                 thisDisplayValues[0] = AHResources.Resources.OnTxt;
                 thisDisplayValues[1] = AHResources.Resources.OffTxt;
                 thisStoredValues = new int[2];
@@ -302,12 +302,12 @@ namespace BelneLia.Hydraulics.Composition
 
                 thisEnumValues = new EnumValues();
                 count = 4;
-                thisDisplayValues = new string[count - 1 + 1];
+                thisDisplayValues = new string[count];
                 thisDisplayValues[0] = AHResources.Resources.OffTxt;
                 thisDisplayValues[1] = AHResources.Resources.HomogeneousFrozen;
                 thisDisplayValues[2] = AHResources.Resources.HomogeneousEquilibrium;
                 thisDisplayValues[3] = AHResources.Resources.HomogeneousFrozenSplit;
-                thisStoredValues = new int[count - 1 + 1];
+                thisStoredValues = new int[count];
                 thisStoredValues[0] = 0;
                 thisStoredValues[1] = 1;
                 thisStoredValues[2] = 2;
@@ -340,8 +340,8 @@ namespace BelneLia.Hydraulics.Composition
 
                 thisEnumValues = new EnumValues();
                 count = 7;
-                thisDisplayValues = new string[count - 1 + 1];
-                thisStoredValues = new int[count - 1 + 1];
+                thisDisplayValues = new string[count];
+                thisStoredValues = new int[count];
                 thisDisplayValues[0] = AHResources.Resources.ConstantTxt;
                 thisStoredValues[0] = 0;
                 thisDisplayValues[1] = AHResources.Resources.SmoothPipe;
@@ -370,22 +370,22 @@ namespace BelneLia.Hydraulics.Composition
                 this.lclDTMIN = new RealProperty();
                 this.propertyCollection.Add(lclDTMIN);
                 this.propertyCollection[16].Description = AHResources.Resources.MinTimeStep;
-                RealProperty thisProp2 = (RealProperty)this.propertyCollection[16];
-                thisProp2.VarType = "Time";
-                thisProp2.AfterValueChanged += new ValueChangeHandler(this.setDTMIN);
-                thisProp2.Value = 0.00001;
-                thisProp2.UBound = 0.1;
-                thisProp2.LBound = 0.0000001;
+                prop = (RealProperty)this.propertyCollection[16];
+                prop.VarType = "Time";
+                prop.AfterValueChanged += new ValueChangeHandler(this.setDTMIN);
+                prop.Value = 0.00001;
+                prop.UBound = 0.1;
+                prop.LBound = 0.0000001;
 
                 this.lclDTMAX = new RealProperty();
                 this.propertyCollection.Add(lclDTMAX);
                 this.propertyCollection[17].Description = AHResources.Resources.IntegrationTimeStep;
-                RealProperty thisProp3 = (RealProperty)this.propertyCollection[17];
-                thisProp3.VarType = "Time";
-                thisProp3.AfterValueChanged += new ValueChangeHandler(this.setDTMAX);
-                thisProp3.Value = 1.0;
-                thisProp3.UBound = 100.0;
-                thisProp3.LBound = 0.00001;
+                prop = (RealProperty)this.propertyCollection[17];
+                prop.VarType = "Time";
+                prop.AfterValueChanged += new ValueChangeHandler(this.setDTMAX);
+                prop.Value = 1.0;
+                prop.UBound = 100.0;
+                prop.LBound = 0.00001;
 
                 this.lclRECINT = new RealProperty();
                 this.propertyCollection.Add(this.lclRECINT);
@@ -398,8 +398,8 @@ namespace BelneLia.Hydraulics.Composition
 
                 thisEnumValues = new EnumValues();
                 count = 3;
-                thisDisplayValues = new string[count - 1 + 1];
-                thisStoredValues = new int[count - 1 + 1];
+                thisDisplayValues = new string[count];
+                thisStoredValues = new int[count];
                 thisDisplayValues[0] = AHResources.Resources.LinearTxt;
                 thisDisplayValues[1] = AHResources.Resources.BrinkmanTxt;
                 thisDisplayValues[2] = AHResources.Resources.ImperialCollege;
@@ -426,8 +426,8 @@ namespace BelneLia.Hydraulics.Composition
 
                 thisEnumValues = new EnumValues();
                 count = 5;
-                thisDisplayValues = new string[count - 1 + 1];
-                thisStoredValues = new int[count - 1 + 1];
+                thisDisplayValues = new string[count];
+                thisStoredValues = new int[count];
                 thisDisplayValues[0] = AHResources.Resources.NoSlip;
                 thisDisplayValues[1] = AHResources.Resources.FullyStratified;
                 thisDisplayValues[2] = AHResources.Resources.SimpleStratified;
@@ -458,8 +458,8 @@ namespace BelneLia.Hydraulics.Composition
 
                 thisEnumValues = new EnumValues();
                 count = 2;
-                thisDisplayValues = new string[count - 1 + 1];
-                thisStoredValues = new int[count - 1 + 1];
+                thisDisplayValues = new string[count];
+                thisStoredValues = new int[count];
                 thisDisplayValues[0] = AHResources.Resources.SinaiTxt;
                 thisDisplayValues[1] = AHResources.Resources.CranfieldTxt;
                 thisStoredValues[0] = 1;
@@ -475,8 +475,8 @@ namespace BelneLia.Hydraulics.Composition
 
                 thisEnumValues = new EnumValues();
                 count = 2;
-                thisDisplayValues = new string[count - 1 + 1];
-                thisStoredValues = new int[count - 1 + 1];
+                thisDisplayValues = new string[count];
+                thisStoredValues = new int[count];
                 thisDisplayValues[0] = AHResources.Resources.StaplebergTronconi;
                 thisDisplayValues[1] = AHResources.Resources.HillWood;
                 thisStoredValues[0] = 1;
@@ -492,24 +492,23 @@ namespace BelneLia.Hydraulics.Composition
 
                 thisEnumValues = new EnumValues();
                 count = 5;
-                thisDisplayValues = new string[count - 1 + 1];                
+                thisDisplayValues = new string[count];                
                 thisDisplayValues[0] = AHResources.Resources.FixedHoldUp;
                 thisDisplayValues[1] = AHResources.Resources.HomogeneousTxt;
                 thisDisplayValues[2] = AHResources.Resources.HTFSMethod;
                 thisDisplayValues[3] = AHResources.Resources.ColdStart;
                 thisDisplayValues[4] = AHResources.Resources.SteadyState;
-                thisStoredValues = new int[count - 1 + 1];
+                thisStoredValues = new int[count];
                 thisStoredValues[0] = 0;
                 thisStoredValues[1] = 1;
                 thisStoredValues[2] = 2;
                 thisStoredValues[3] = 3;
                 thisStoredValues[4] = 4;
                 // The entries are added from last to first.
-                for (i = count - 1; i >= 0; i += -1)
+                for (i = count - 1; i >= 0; i--)
                 {
                     thisEnumValues.Add(thisStoredValues[i], thisDisplayValues[i]);
                 }
-                storedValue = 0;
                 storedValue = 0;
                 this.lclDynamicInit = new EnumProperty(thisEnumValues, storedValue);
                 this.propertyCollection.Add(this.lclDynamicInit);
@@ -546,16 +545,16 @@ namespace BelneLia.Hydraulics.Composition
                 this.lclGasLiftID = new IntegerProperty();
                 this.propertyCollection.Add(this.lclGasLiftID);
                 this.propertyCollection[29].Description = AHResources.Resources.StreamIDGasLift;
-                IntegerProperty prop4 = (IntegerProperty)this.propertyCollection[29];
-                prop4.Value = -1;
-                prop4.AfterValueChanged += new ValueChangeHandler(this.setGasLiftID);
+                intProp = (IntegerProperty)this.propertyCollection[29];
+                intProp.Value = -1;
+                intProp.AfterValueChanged += new ValueChangeHandler(this.setGasLiftID);
                 
                 thisEnumValues = new EnumValues();
                 count = 2;
-                thisDisplayValues = new string[count - 1 + 1];
+                thisDisplayValues = new string[count];
                 thisDisplayValues[0] = AHResources.Resources.AdvectionOnly;
                 thisDisplayValues[1] = AHResources.Resources.EquilibriumRelaxation;
-                thisStoredValues = new int[count - 1 + 1];
+                thisStoredValues = new int[count];
                 thisStoredValues[0] = 1;
                 thisStoredValues[1] = 2;
                 for (i = 0; i < count; i++)
@@ -567,12 +566,11 @@ namespace BelneLia.Hydraulics.Composition
                 propertyCollection[30].Description = AHResources.Resources.CompositionalModeOption;
                 ((EnumProperty)propertyCollection[30]).AfterValueChanged += new ValueChangeHandler(this.setCompMode);
 
-                StringProperty prop1=null;
                 solverStatus = new Properties();
-                prop1 = new StringProperty();
-                prop1.Description = AHResources.Resources.SolverStatus;
-                prop1.Value = "";
-                this.solverStatus.Add(prop1);
+                StringProperty statusProp = new StringProperty();
+                statusProp.Description = AHResources.Resources.SolverStatus;
+                statusProp.Value = "";
+                this.solverStatus.Add(statusProp);
 
                 lclRelaxFactor = new RealProperty();
                 this.propertyCollection.Add(lclRelaxFactor);
@@ -585,29 +583,29 @@ namespace BelneLia.Hydraulics.Composition
                 lclCompTcrit = new RealProperty();
                 this.propertyCollection.Add(lclCompTcrit);
                 this.propertyCollection[32].Description = AHResources.Resources.CompositionalTemperatureCriteria;
-                RealProperty prop5 = (RealProperty)this.propertyCollection[32];
-                prop5.Value = 0.1;
-                prop5.UBound = 1.0;
-                prop5.LBound = 0.001;
-                prop5.AfterValueChanged += new ValueChangeHandler(this.setTcrit);
+                prop = (RealProperty)this.propertyCollection[32];
+                prop.Value = 0.1;
+                prop.UBound = 1.0;
+                prop.LBound = 0.001;
+                prop.AfterValueChanged += new ValueChangeHandler(this.setTcrit);
 
                 lclCompPcrit = new RealProperty();
                 this.propertyCollection.Add(lclCompPcrit);
                 this.propertyCollection[33].Description = AHResources.Resources.CompositionalPressureCriteria;
-                prop5 = (RealProperty)this.propertyCollection[33];
-                prop5.Value = 0.1;
-                prop5.UBound = 1.0;
-                prop5.LBound = 0.001;
-                prop5.AfterValueChanged += new ValueChangeHandler(this.setPcrit);
+                prop = (RealProperty)this.propertyCollection[33];
+                prop.Value = 0.1;
+                prop.UBound = 1.0;
+                prop.LBound = 0.001;
+                prop.AfterValueChanged += new ValueChangeHandler(this.setPcrit);
 
                 lclCompCcrit = new RealProperty();
                 this.propertyCollection.Add(lclCompCcrit);
                 this.propertyCollection[34].Description = AHResources.Resources.CompositionalCompositionCriteria;
-                prop5 = (RealProperty)this.propertyCollection[34];
-                prop5.Value = 0.01;
-                prop5.UBound = 1.0;
-                prop5.LBound = 0.001;
-                prop5.AfterValueChanged += new ValueChangeHandler(this.setCcrit);
+                prop = (RealProperty)this.propertyCollection[34];
+                prop.Value = 0.01;
+                prop.UBound = 1.0;
+                prop.LBound = 0.001;
+                prop.AfterValueChanged += new ValueChangeHandler(this.setCcrit);
 
                 // Both native calls share hr, and only its value after AHD_NEW is tested. A
                 // nonzero value aborts construction.
@@ -1929,7 +1927,7 @@ namespace BelneLia.Hydraulics.Composition
             if (!base.IsInitialised)
             {
                 // Deleting from the end keeps the remaining indexes valid while the list shrinks.
-                for (int i = this.mActiveUnitOps.Count; i > 0; i += -1)
+                for (int i = this.mActiveUnitOps.Count; i > 0; i--)
                 {
                     this.mActiveUnitOps.DeleteWithIndex(i - 1);
                 }
@@ -2371,7 +2369,7 @@ namespace BelneLia.Hydraulics.Composition
                 if (!lc_isInitialised || (this.oldPressure == null))
                 {
                     this.oldPressure = null;
-                    this.oldPressure = new double[count - 1 + 1];
+                    this.oldPressure = new double[count];
                 }
                 while (k < count)
                 {
