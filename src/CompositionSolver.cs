@@ -135,9 +135,9 @@ namespace BelneLia.Hydraulics.Composition
                 this.LocalCopyOfPlacData.lclCompMode = 1;
                 this.LocalCopyOfPlacData.lclTRANSI = 2;
                 this.LocalCopyOfPlacData.lclIPHASE = 0;
-                // -32767 marks the component count as not yet known, and IsSolvable fills it in
+                // EMPTY marks the component count as not yet known, and IsSolvable fills it in
                 // from the inlet streams.
-                this.LocalCopyOfPlacData.lclNCPDS = -32767;
+                this.LocalCopyOfPlacData.lclNCPDS = IntegerProperty.EMPTY;
                 this.lclIPPPCollection = new IPPPCollection();
                 checkData = true;
                 // lclDelt is solverResults[0] and reports the step the engine used. Solve empties
@@ -618,11 +618,11 @@ namespace BelneLia.Hydraulics.Composition
                 this.mDisposed = false;
                 this.mIMessages = new MessageLogSimpleCollector();
             }
-            catch (Exception exception1)
+            catch (Exception ex)
             {
                 // Any failure during construction is rethrown wrapped, with the original exception
                 // as inner.
-                throw new Exception(string.Format(AHResources.Resources.MethodFailure, "DynamicSolver.Constructor"), exception1);
+                throw new Exception(string.Format(AHResources.Resources.MethodFailure, "DynamicSolver.Constructor"), ex);
             }
         }
 
@@ -672,11 +672,10 @@ namespace BelneLia.Hydraulics.Composition
         {
             int hr = 0;
             base.NetworkDirty = true;
-            CSolver solver = this;
-            int count = solver.Network.UnitOps.Count;
+            int count = this.Network.UnitOps.Count;
             for (int i = 0; i < count; i++)
             {
-                solver.Network.UnitOps[i].SolverUnitOp.UnitOpDirty = true;
+                this.Network.UnitOps[i].SolverUnitOp.UnitOpDirty = true;
             }
             AHD_RESET(ref this.lclGSindex, ref hr);
             if (hr != 0)
@@ -973,7 +972,7 @@ namespace BelneLia.Hydraulics.Composition
             get
             {
                 // The not-yet-set value is reported as 0.
-                if (this.lclNetworkID == -32767)
+                if (this.lclNetworkID == IntegerProperty.EMPTY)
                 {
                     this.lclNetworkID = 0;
                 }
@@ -981,8 +980,8 @@ namespace BelneLia.Hydraulics.Composition
             }
             set
             {
-                // 0xf423f is 999999, so the accepted range is 0 to 999999 inclusive.
-                if ((0 > value) || (value > 0xf423f))
+                // The accepted range is 0 to 999999 inclusive.
+                if ((0 > value) || (value > 999999))
                 {
                     throw new Exception(AHResources.Resources.InvalidNetworkID);
                 }
@@ -999,7 +998,7 @@ namespace BelneLia.Hydraulics.Composition
         {
             RegistryKey key = null;
             string pathName = "";
-            string ptrTmp = "";
+            string path = "";
             Version ver = typeof(CompositionSolver).Assembly.GetName().Version;
             string strVersion = ver.Major.ToString() + "." + ver.Minor.ToString();
             key = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"SOFTWARE\BelneLia\AOS\" + strVersion);
@@ -1034,9 +1033,9 @@ namespace BelneLia.Hydraulics.Composition
             }
             if (pathName.Length > 0)
             {
-                ptrTmp = Environment.GetEnvironmentVariable("PATH");
-                ptrTmp = pathName + ";" + ptrTmp;
-                Environment.SetEnvironmentVariable("PATH", ptrTmp);
+                path = Environment.GetEnvironmentVariable("PATH");
+                path = pathName + ";" + path;
+                Environment.SetEnvironmentVariable("PATH", path);
             }
         }
 
@@ -1490,8 +1489,7 @@ namespace BelneLia.Hydraulics.Composition
             int i = 0;
             this.lclPlac = new FPlac[count];
             this.lclMDO = new FortranMDO[count];
-            MessageLogSimpleCollector thisMessageLogSimpleCollector = new MessageLogSimpleCollector();
-            this.IMessages = thisMessageLogSimpleCollector;
+            this.IMessages = new MessageLogSimpleCollector();
             // Both arrays are pinned so the element addresses stored in the MDO entries stay fixed
             // while the garbage collector runs. PlacDeallocation releases both pins.
             this.GClclPlac = GCHandle.Alloc(this.lclPlac, GCHandleType.Pinned);
@@ -1542,9 +1540,9 @@ namespace BelneLia.Hydraulics.Composition
                     null,
                     ref this.lclGSindex);
             }
-            catch (Exception exception1)
+            catch (Exception ex)
             {
-                throw exception1;
+                throw ex;
             }
         }
 
@@ -1912,9 +1910,9 @@ namespace BelneLia.Hydraulics.Composition
                     throw new Exception(((StringProperty)this.solverStatus[0]).Value);
                 }
             }
-            catch (Exception exception1)
+            catch (Exception ex)
             {
-                throw new Exception(string.Format(AHResources.Resources.MethodFailed, "FSolve"), exception1);
+                throw new Exception(string.Format(AHResources.Resources.MethodFailed, "FSolve"), ex);
             }
         }
 
@@ -2035,9 +2033,9 @@ namespace BelneLia.Hydraulics.Composition
                 }
                 return ans;
             }
-            catch (Exception exception1)
+            catch (Exception ex)
             {
-                throw new Exception(string.Format(AHResources.Resources.MethodFailed, "IsValid"), exception1);
+                throw new Exception(string.Format(AHResources.Resources.MethodFailed, "IsValid"), ex);
             }
         }
 
@@ -2116,9 +2114,9 @@ namespace BelneLia.Hydraulics.Composition
                         }
                     }
                 }
-                // The component count is taken only while it still holds -32767, so it is fixed by
+                // The component count is taken only while it still holds EMPTY, so it is fixed by
                 // the first successful pass.
-                if (this.LocalCopyOfPlacData.lclNCPDS == -32767)
+                if (this.LocalCopyOfPlacData.lclNCPDS == IntegerProperty.EMPTY)
                 {
                     this.LocalCopyOfPlacData.lclNCPDS = upper_index;
                 }
@@ -2215,15 +2213,15 @@ namespace BelneLia.Hydraulics.Composition
                 }
                 return flag;
             }
-            catch (Exception exception1)
+            catch (Exception ex)
             {
                 // The messages of the whole exception chain are joined into one string, and the
                 // method returns false instead of throwing.
-                message = string.Format(AHResources.Resources.MethodFailedWithException, "DynamicSolver.IsSolvable") + exception1.Message;
-                while (exception1.InnerException != null)
+                message = string.Format(AHResources.Resources.MethodFailedWithException, "DynamicSolver.IsSolvable") + ex.Message;
+                while (ex.InnerException != null)
                 {
-                    exception1 = exception1.InnerException;
-                    message = message + " " + exception1.Message;
+                    ex = ex.InnerException;
+                    message = message + " " + ex.Message;
                 }
                 return false;
             }
@@ -2391,9 +2389,9 @@ namespace BelneLia.Hydraulics.Composition
                 }
                 return answer;
             }
-            catch (Exception exception1)
+            catch (Exception ex)
             {
-                throw new Exception(string.Format(AHResources.Resources.MethodFailed, "DynamicSolver.CheckBoundary"), exception1);
+                throw new Exception(string.Format(AHResources.Resources.MethodFailed, "DynamicSolver.CheckBoundary"), ex);
             }
         }
 
@@ -2431,9 +2429,9 @@ namespace BelneLia.Hydraulics.Composition
                 }
                 return answer;
             }
-            catch (Exception exception1)
+            catch (Exception ex)
             {
-                throw new Exception(string.Format(AHResources.Resources.MethodFailed, "DynamicSolver.CheckPointValues"), exception1);
+                throw new Exception(string.Format(AHResources.Resources.MethodFailed, "DynamicSolver.CheckPointValues"), ex);
             }
         }
 
@@ -2572,14 +2570,14 @@ namespace BelneLia.Hydraulics.Composition
                 this.lclDTMIN = 0.00001;
                 this.lclDTMAX = 0.5;
                 this.lclTEND = 30.0;
-                // -32767 is the value these fields hold until they are set. IsSolvable and
+                // EMPTY is the value these fields hold until they are set. IsSolvable and
                 // NetworkIdentifier test for that value.
-                this.lclDelt = -32767;
+                this.lclDelt = RealValue.FEMPTY;
                 this.lclEDINT = 2.0;
                 this.lclRECINT = 1.0;
-                this.lclComponent_Number = -32767;
-                this.lcllower_index = -32767;
-                this.lclupper_index = -32767;
+                this.lclComponent_Number = IntegerProperty.EMPTY;
+                this.lcllower_index = IntegerProperty.EMPTY;
+                this.lclupper_index = IntegerProperty.EMPTY;
                 this.lclNVISC = 3;
                 this.lclPINVER = 0.5;
                 this.lclNOILWT = 3;
@@ -2589,7 +2587,7 @@ namespace BelneLia.Hydraulics.Composition
                 this.lclNFREQ = 1;
                 this.lclPTRANS = 1000.0;
                 this.lclGasLiftID = -1;
-                this.lclNCPDS = -32767;
+                this.lclNCPDS = IntegerProperty.EMPTY;
                 this.lclIDAddress = Empty.emptyPtr;
                 this.lclIDAddressClone = IntPtr.Zero;
                 this.lclMWAddress = Empty.emptyPtr;
@@ -2623,12 +2621,12 @@ namespace BelneLia.Hydraulics.Composition
                 this.lclDTMIN = 0.00001;
                 this.lclDTMAX = 0.5;
                 this.lclTEND = 30.0;
-                this.lclDelt = -32767;
+                this.lclDelt = RealValue.FEMPTY;
                 this.lclEDINT = 2.0;
                 this.lclRECINT = 1.0;
-                this.lclComponent_Number = -32767;
-                this.lcllower_index = -32767;
-                this.lclupper_index = -32767;
+                this.lclComponent_Number = IntegerProperty.EMPTY;
+                this.lcllower_index = IntegerProperty.EMPTY;
+                this.lclupper_index = IntegerProperty.EMPTY;
                 this.lclNVISC = 3;
                 this.lclPINVER = 0.5;
                 this.lclNOILWT = 3;
@@ -2638,7 +2636,7 @@ namespace BelneLia.Hydraulics.Composition
                 this.lclNFREQ = 1;
                 this.lclPTRANS = 1000.0;
                 this.lclGasLiftID = -1;
-                this.lclNCPDS = -32767;
+                this.lclNCPDS = IntegerProperty.EMPTY;
                 this.lclIDAddress = Empty.emptyPtr;
                 this.lclIDAddressClone = IntPtr.Zero;
                 this.lclMWAddress = Empty.emptyPtr;
