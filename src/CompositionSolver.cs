@@ -1961,24 +1961,24 @@ namespace BelneLia.Hydraulics.Composition
             this.GetActiveUnitOps(this.mNetwork.UnitOps);
             if (!this.IsSet)
             {
-                for (int count1 = 0; count1 < this.mActiveUnitOps.Count; count1++)
+                for (int i = 0; i < this.mActiveUnitOps.Count; i++)
                 {
-                    var uo = (UnitOpPlac)this.mActiveUnitOps[count1].SolverUnitOp;
+                    var uo = (UnitOpPlac)this.mActiveUnitOps[i].SolverUnitOp;
                     uo.SetComputationalDomain();                    
                 }
                 this.RecreateCompDomain = false;
                 IsSet = false; 
             }
-            int num2 = 0;
+            int placCount = 0;
             int count = 0;
             while (count < this.mActiveUnitOps.Count)
             {
-                num2 += ((UnitOpPlac)this.mActiveUnitOps[count].SolverUnitOp).PlacCount;
+                placCount += ((UnitOpPlac)this.mActiveUnitOps[count].SolverUnitOp).PlacCount;
                 count++;
             }
             // lclPlac and lclMDO are created anew on every call, sized by the sum of PlacCount
             // over the active unit ops.
-            this.PlacAllocation(num2);
+            this.PlacAllocation(placCount);
             if (this.IsValid(ref newMsg))
             {
                 if (!base.IsInitialised)
@@ -1990,11 +1990,7 @@ namespace BelneLia.Hydraulics.Composition
                 this.SetPlacArrayMDO();
                 this.FSolve();
                 this.PlacDeallocation();
-                CompositionSolver compositionSolver = this;
-                CompositionSolver compositionSolver2 = this;
-                long num4 = this.timeStepCount + 1L;
-                compositionSolver2.timeStepCount = num4;
-                compositionSolver.timeStepCount = num4;
+                this.timeStepCount++;
                 // A forced collection runs every 50 steps, and the counter then starts again from
                 // zero.
                 if (this.timeStepCount == 50L)
@@ -2025,11 +2021,11 @@ namespace BelneLia.Hydraulics.Composition
             {
                 message = "";
                 bool ans = true;
-                int num2 = 0;
-                while (ans && (num2 < this.mActiveUnitOps.Count))
+                int i = 0;
+                while (ans && (i < this.mActiveUnitOps.Count))
                 {
-                    ans = this.mActiveUnitOps[num2].IsValidDyn(ref message);
-                    num2++;
+                    ans = this.mActiveUnitOps[i].IsValidDyn(ref message);
+                    i++;
                 }
                 return ans;
             }
@@ -2069,40 +2065,40 @@ namespace BelneLia.Hydraulics.Composition
                 {
                     this.setNetworkDirty();
                 }
-                bool flag = true;
+                bool solvable = true;
                 IHydraulicPhase[] thePhases = null;
                 int NumberOfPhases = 0;
-                double relaxFactor = 0.0;
+                double area = 0.0;
                 int counter = 0;
-                int num2 = 0;
-                // Items 0x19 to 0x1c are positions 25 to 28, where the constructor adds the
+                int unitIndex = 0;
+                // Items 25 to 28 are the positions where the constructor adds the
                 // dynamic-initialisation, initial gas holdup, cold-start pressure and cold-start
                 // temperature properties, in that order. Adding or removing a property before
                 // position 25 in the constructor moves these lookups onto other settings. They are
                 // passed on in a different order (DYIN, CSPRES, CSTEMP, FXALPHA) from the index
                 // order.
-                Property W_DYIN = base.SolverSpecificProperties.GetItem(0x19);
-                Property W_FXALPHA = base.SolverSpecificProperties.GetItem(0x1a);
-                Property W_CSPRES = base.SolverSpecificProperties.GetItem(0x1b);
-                Property W_CSTEMP = base.SolverSpecificProperties.GetItem(0x1c);
+                Property W_DYIN = base.SolverSpecificProperties.GetItem(25);
+                Property W_FXALPHA = base.SolverSpecificProperties.GetItem(26);
+                Property W_CSPRES = base.SolverSpecificProperties.GetItem(27);
+                Property W_CSTEMP = base.SolverSpecificProperties.GetItem(28);
                 // Multi-segment pipes set up their segments before the boundary checks below read
                 // them.
-                for (int num3 = 0; num3 < this.mActiveUnitOps.Count; num3++)
+                for (int i = 0; i < this.mActiveUnitOps.Count; i++)
                 {
-                    if (this.mActiveUnitOps[num3].SolverUnitOp is PlacMultiSegPipe)
+                    if (this.mActiveUnitOps[i].SolverUnitOp is PlacMultiSegPipe)
                     {
-                        ((PlacMultiSegPipe)this.mActiveUnitOps[num3].SolverUnitOp).InitialisePipeSegments();
+                        ((PlacMultiSegPipe)this.mActiveUnitOps[i].SolverUnitOp).InitialisePipeSegments();
                     }
                 }
                 int upper_index = 0;
-                for (int d1 = 0; d1 < this.mActiveUnitOps.Count; d1++)
+                for (int unit = 0; unit < this.mActiveUnitOps.Count; unit++)
                 {
                     // upper_index ends as the largest component count over all inlet ports. The
                     // method returns false as soon as the running maximum is still zero, which
                     // happens when the first inlet reached has no components.
-                    for (int d2 = this.mActiveUnitOps[d1].PortCollection.Count, d3 = 0; d3 < d2; d3++)
+                    for (int portCount = this.mActiveUnitOps[unit].PortCollection.Count, port = 0; port < portCount; port++)
                     {
-                        IPort p = this.mActiveUnitOps[d1].PortCollection.Item(d3);
+                        IPort p = this.mActiveUnitOps[unit].PortCollection.Item(port);
                         if (p.PortType == PortDirectionEnum.InPort)
                         {
                             IFractionList cmf = p.FlowStream.GetPhaseByID(0).ComponentMoleFractions;
@@ -2140,40 +2136,40 @@ namespace BelneLia.Hydraulics.Composition
                         }
                     }
                 }                
-                if (flag)
+                if (solvable)
                 {
-                    flag = this.CheckBoundary(W_DYIN, W_CSPRES, W_CSTEMP, W_FXALPHA);
+                    solvable = this.CheckBoundary(W_DYIN, W_CSPRES, W_CSTEMP, W_FXALPHA);
                 }
                 // Point values are checked before initialisation, when display is requested, or
                 // when the network is dirty. The dirty flag is cleared before the check runs.
-                if (flag && (!this.IsInitialised || this.CalcDisplay || base.NetworkDirty))
+                if (solvable && (!this.IsInitialised || this.CalcDisplay || base.NetworkDirty))
                 {
                     if (base.NetworkDirty)
                     {
                         base.NetworkDirty = false;
                     }
-                    flag = this.CheckPointValues(W_DYIN, W_CSPRES, W_CSTEMP, W_FXALPHA);
+                    solvable = this.CheckPointValues(W_DYIN, W_CSPRES, W_CSTEMP, W_FXALPHA);
                 }
-                while (num2 < this.mActiveUnitOps.Count)
+                while (unitIndex < this.mActiveUnitOps.Count)
                 {
                     counter = 0;
-                    while (counter < this.mActiveUnitOps[num2].PortCollection.Count)
+                    while (counter < this.mActiveUnitOps[unitIndex].PortCollection.Count)
                     {
-                        if (this.mActiveUnitOps[num2].IsPortActive(counter))
+                        if (this.mActiveUnitOps[unitIndex].IsPortActive(counter))
                         {
                             // The phase count from the stream is raised by one, so phase IDs 0
                             // through NumberOfPhases inclusive are read. For a stream reporting 2,
                             // that is IDs 0, 1 and 2.
-                            NumberOfPhases = this.mActiveUnitOps[num2].PortCollection.Item(counter).FlowStream.NumberOfPhases + 1;
+                            NumberOfPhases = this.mActiveUnitOps[unitIndex].PortCollection.Item(counter).FlowStream.NumberOfPhases + 1;
                             thePhases = new HydraulicPhase[NumberOfPhases];
-                            for (int d1 = 0; d1 < NumberOfPhases; d1++)
+                            for (int phaseID = 0; phaseID < NumberOfPhases; phaseID++)
                             {
-                                thePhases[d1] = this.mActiveUnitOps[num2].PortCollection.Item(counter).FlowStream.GetPhaseByID(d1) as IHydraulicPhase;
+                                thePhases[phaseID] = this.mActiveUnitOps[unitIndex].PortCollection.Item(counter).FlowStream.GetPhaseByID(phaseID) as IHydraulicPhase;
                             }
-                            double diam = this.mActiveUnitOps[num2].PortCollection.Item(counter).Diameter.Value;
-                            // This is the port's flow area, pi times d squared over 4, even though
-                            // the variable is named relaxFactor. For d = 0.2, area = 0.0314159.
-                            relaxFactor = ((diam) * (diam)) * 3.1415926535897931 * 0.25;
+                            double diam = this.mActiveUnitOps[unitIndex].PortCollection.Item(counter).Diameter.Value;
+                            // This is the port's flow area, pi times d squared over 4. For d = 0.2,
+                            // area = 0.0314159.
+                            area = diam * diam * Math.PI * 0.25;
                             for (int phaseNumber = 0; phaseNumber < NumberOfPhases; phaseNumber++)
                             {
                                 double vof = thePhases[phaseNumber].PerCentAreaOccupied.Value;
@@ -2182,7 +2178,7 @@ namespace BelneLia.Hydraulics.Composition
                                 // A zero flow, an occupied value below 1E-06, or a denominator
                                 // below 1E-09 gives a velocity of zero. This keeps the division
                                 // away from zero and near-zero divisors.
-                                if (((flow == 0.0) || (vof < 1E-06)) || ((density * relaxFactor) * vof < 1E-09))
+                                if (((flow == 0.0) || (vof < 1E-06)) || ((density * area) * vof < 1E-09))
                                 {
                                     thePhases[phaseNumber].Velocity.Value = 0.0;
                                 }
@@ -2192,26 +2188,26 @@ namespace BelneLia.Hydraulics.Composition
                                     // PerCentAreaOccupied, with that value used as a plain
                                     // multiplier. Example: flow 10, density 800, area 0.0314159
                                     // and 0.5 give 10 / 12.566 = 0.796.
-                                    thePhases[phaseNumber].Velocity.Value = flow / ((density * relaxFactor) * vof);
+                                    thePhases[phaseNumber].Velocity.Value = flow / ((density * area) * vof);
                                 }
                             }
                         }
                         counter++;
                     }
-                    num2++;
+                    unitIndex++;
                 }
-                if (flag)
+                if (solvable)
                 {
-                    flag = this.CheckNumberOfPhases();
+                    solvable = this.CheckNumberOfPhases();
                 }
                 // The linkage check and the base class check run only when every earlier check has
                 // passed.
-                if (flag)
+                if (solvable)
                 {
                     base.CheckNetworkLinkage();
-                    flag = base.IsSolvable(ref message);
+                    solvable = base.IsSolvable(ref message);
                 }
-                return flag;
+                return solvable;
             }
             catch (Exception ex)
             {
@@ -2356,8 +2352,8 @@ namespace BelneLia.Hydraulics.Composition
                 bool lc_isInitialised = base.IsInitialised;
                 // The relaxation factor is read straight from its property here rather than
                 // through a value-changed handler.
-                double relaxFactor = ((lclRelaxFactor as IRealProperty)).Value;
-                int phasesSupported = ((ISolver)(CompositionSolver)this).PhasesSupported;
+                double relaxFactor = (lclRelaxFactor as IRealProperty).Value;
+                int phasesSupported = this.PhasesSupported;
                 int k = 0;
                 int count = this.mActiveUnitOps.Count;
                 UnitOpPlac thisObject = null;
@@ -2366,7 +2362,6 @@ namespace BelneLia.Hydraulics.Composition
                 // built yet.
                 if (!lc_isInitialised || (this.oldPressure == null))
                 {
-                    this.oldPressure = null;
                     this.oldPressure = new double[count];
                 }
                 while (k < count)
