@@ -1553,8 +1553,8 @@ namespace BelneLia.Hydraulics.Composition
         /// </summary>
         internal unsafe void FSolve()
         {
-            int E = 0;
-            GCHandle GCidenties;
+            int errorCode = 0;
+            GCHandle gchIdentities;
             try
             {
                 int count = 0;
@@ -1577,19 +1577,15 @@ namespace BelneLia.Hydraulics.Composition
                         this.MWIndex.MWArray[i] = thePhase.GetComponent(i).MolecularWeight.Value;
                     }
                 }
-                GCidenties = default(GCHandle);
-                if (GCidenties.IsAllocated) GCidenties.Free();
                 // The ID array is pinned so the address stored through SetIDAddress stays fixed
                 // during the native call. The handle is released after the call.
-                GCidenties = GCHandle.Alloc(IDIndex.IDArray, GCHandleType.Pinned);
-                LocalCopyOfPlacData.SetIDAddress(GCidenties.AddrOfPinnedObject());
+                gchIdentities = GCHandle.Alloc(IDIndex.IDArray, GCHandleType.Pinned);
+                LocalCopyOfPlacData.SetIDAddress(gchIdentities.AddrOfPinnedObject());
 
-                GCHandle GCmws = default(GCHandle);
-                if ( GCmws.IsAllocated) GCmws.Free();
                 // The molecular weight array is pinned for the same reason as the IDs, and its
                 // address goes to LocalCopyOfPlacData.
-                GCmws = GCHandle.Alloc(this.MWIndex.MWArray, GCHandleType.Pinned);
-                LocalCopyOfPlacData.SetMWAddress(GCmws.AddrOfPinnedObject());
+                GCHandle gchMolWeights = GCHandle.Alloc(this.MWIndex.MWArray, GCHandleType.Pinned);
+                LocalCopyOfPlacData.SetMWAddress(gchMolWeights.AddrOfPinnedObject());
 
                 count = 0;
                 // Every element of lclPlac gets the same ID and molecular weight addresses,
@@ -1604,62 +1600,43 @@ namespace BelneLia.Hydraulics.Composition
                 // sizes lclPlac by the sum of PlacCount. Every later loop must advance
                 // lclPlacOffset by the same PlacUnitCount so that each unit writes only its own
                 // range.
-                int lcl_PlacCount = 0;
+                int lineCount = 0;
                 count = 0;
                 while (count < this.mActiveUnitOps.Count)
                 {
                     // PlacUnitCount and PlacCount are summed separately because they size
                     // different arrays.
                     UnitOpPlac act = (UnitOpPlac)mActiveUnitOps[count].SolverUnitOp;
-                    lcl_PlacCount += act.PlacUnitCount;
+                    lineCount += act.PlacUnitCount;
                     count++;
                 }
 
-                PipeLine[] LineForts = null;
-                PipeLineInt[] PipeLines = null;
+                PipeLine[] LineForts = new PipeLine[lineCount];
+                PipeLineInt[] PipeLines = new PipeLineInt[lineCount];
 
-                LineForts = new PipeLine[lcl_PlacCount];
-                PipeLines = new PipeLineInt[lcl_PlacCount];
+                GCHandle[][] gchFFace = new GCHandle[lineCount][];
+                GCHandle[][] gchFCell = new GCHandle[lineCount][];
+                GCHandle[][] gchPDiameter = new GCHandle[lineCount][];
+                GCHandle[][] gchConstDiameter = new GCHandle[lineCount][];
 
-                GCHandle[][] gchSum;
-                gchSum = new GCHandle[lcl_PlacCount][];
-                GCHandle[][] gchMixS;
-                gchMixS = new GCHandle[lcl_PlacCount][];
-                GCHandle[][] gchBndryCondPress;
-                gchBndryCondPress = new GCHandle[lcl_PlacCount][];
-                GCHandle[][] gchGeom;
-                gchGeom = new GCHandle[lcl_PlacCount][];
-
-                GCHandle[] gchPipeLines;
-                gchPipeLines = new GCHandle[lcl_PlacCount];
-                GCHandle[] gchForts;
-                gchForts = new GCHandle[lcl_PlacCount];
-                GCHandle[] gchSumm;
-                gchSumm = new GCHandle[lcl_PlacCount];
-                GCHandle[] stream1;
-                stream1 = new GCHandle[lcl_PlacCount];
-                GCHandle[] stream2;
-                stream2 = new GCHandle[lcl_PlacCount];
-                GCHandle[] gchBoundary;
-                gchBoundary = new GCHandle[lcl_PlacCount];
-                GCHandle[] UOSummary;
-                UOSummary = new GCHandle[lcl_PlacCount];
-                GCHandle[] StreamSummary;
-                StreamSummary = new GCHandle[lcl_PlacCount];
-                GCHandle[] gchCHM1;
-                gchCHM1 = new GCHandle[lcl_PlacCount];
-                GCHandle[] gchCHM2;
-                gchCHM2 = new GCHandle[lcl_PlacCount];
-                GCHandle[] gchCHM3;
-                gchCHM3 = new GCHandle[lcl_PlacCount];
-                GCHandle[] gchPP;
-                gchPP = new GCHandle[lcl_PlacCount];
+                GCHandle[] gchPipeLines = new GCHandle[lineCount];
+                GCHandle[] gchSideCHM = new GCHandle[lineCount];
+                GCHandle[] gchSideCHMBC = new GCHandle[lineCount];
+                GCHandle[] gchUnitOpHandle = new GCHandle[lineCount];
+                GCHandle[] gchMDO = new GCHandle[lineCount];
+                GCHandle[] gchUnitOpHandleInt = new GCHandle[lineCount];
+                GCHandle[] gchSummary = new GCHandle[lineCount];
+                GCHandle[] gchBasicUnitOp = new GCHandle[lineCount];
+                GCHandle[] gchFirstCHM = new GCHandle[lineCount];
+                GCHandle[] gchLastCHM = new GCHandle[lineCount];
+                GCHandle[] gchFirstCHMBC = new GCHandle[lineCount];
+                GCHandle[] gchLastCHMBC = new GCHandle[lineCount];
 
 
                 // Two offsets run side by side. lclPlacOffset steps by PlacUnitCount and indexes
                 // the per-pipeline handle arrays. lcl_count_FMDOOffset steps by PlacCount and
                 // indexes lclMDO. The two counts are not interchangeable.
-                int lclPlacOffset = 0, lcl_count_FMDO = 0, gchCount = 0, lcl_count_FMDOOffset = 0; ;
+                int lclPlacOffset = 0, lcl_count_FMDO = 0, lcl_count_FMDOOffset = 0;
                 count = 0;
                 while (count < this.mActiveUnitOps.Count)
                 {     
@@ -1667,7 +1644,7 @@ namespace BelneLia.Hydraulics.Composition
                     
                     // The unit fills the four stream and summary handle arrays from lclPlacOffset
                     // onwards. Later loops read them at the same positions.
-                    UO.AllocateUnitGCHandle(StreamSummary, UOSummary, stream2, stream1, lclPlacOffset);
+                    UO.AllocateUnitGCHandle(gchBasicUnitOp, gchSummary, gchMDO, gchUnitOpHandle, lclPlacOffset);
 
                     int lcl_PlacCount_ForUnit = UO.PlacCount;
                     // A unit with no Plac elements gets no MDO slice or geometry restore, but it
@@ -1685,13 +1662,12 @@ namespace BelneLia.Hydraulics.Composition
                             lcl_MDO_for_unit[lcl_count_FMDO] = this.lclMDO[lcl_count_FMDO + lcl_count_FMDOOffset];
                             lcl_count_FMDO++;
                         }
-                        // After the copy loop, lcl_count_FMDO equals the unit's PlacCount. The
-                        // postfix decrement adds that value before lowering it, so the MDO offset
-                        // advances by exactly PlacCount.
-                        lcl_count_FMDOOffset += lcl_count_FMDO--;
-                        UO.RestoreFGeom(gchSum, gchMixS, gchBndryCondPress, gchGeom, lclPlacOffset);
+                        // After the copy loop, lcl_count_FMDO equals the unit's PlacCount, so the
+                        // MDO offset advances by exactly PlacCount.
+                        lcl_count_FMDOOffset += lcl_count_FMDO;
+                        UO.RestoreFGeom(gchFFace, gchFCell, gchPDiameter, gchConstDiameter, lclPlacOffset);
                         
-                        UO.RestoreFortrandata(ref LineForts, UOSummary, lcl_MDO_for_unit, phases, lclPlacOffset);
+                        UO.RestoreFortrandata(ref LineForts, gchSummary, lcl_MDO_for_unit, phases, lclPlacOffset);
                         
                         UO.SetBoundaryMDO(lcl_MDO_for_unit);
                     }
@@ -1716,7 +1692,7 @@ namespace BelneLia.Hydraulics.Composition
                 while (count < this.mActiveUnitOps.Count)
                 { 
                     var UO = (UnitOpPlac)mActiveUnitOps[count].SolverUnitOp;                    
-                    UO.AllocateCHMGCHandle(gchCHM1, gchCHM3, gchCHM2, gchPP, gchForts, gchSumm, lclPlacOffset);
+                    UO.AllocateCHMGCHandle(gchFirstCHM, gchFirstCHMBC, gchLastCHM, gchLastCHMBC, gchSideCHM, gchSideCHMBC, lclPlacOffset);
 
                     lclPlacOffset += UO.PlacUnitCount;
                     count += 1;
@@ -1725,57 +1701,57 @@ namespace BelneLia.Hydraulics.Composition
                 // One record is built per pipeline. LineForts holds the managed view, and
                 // PipeLines holds the addresses that go to the native engine.
                 lclPlacOffset = 0;
-                while (lclPlacOffset < lcl_PlacCount)
+                while (lclPlacOffset < lineCount)
                 {                    
-                    LineForts[lclPlacOffset].NetworkDimension = lcl_PlacCount;
+                    LineForts[lclPlacOffset].NetworkDimension = lineCount;
                     LineForts[lclPlacOffset].NetworkID = this.NetworkIdentifier;
-                    LineForts[lclPlacOffset].MyFUnitOpHandle = stream1[lclPlacOffset].Target as FUnitOpHandle;
-                    // The summary pointer is the address of the pinned object in UOSummary, which
+                    LineForts[lclPlacOffset].MyFUnitOpHandle = gchUnitOpHandle[lclPlacOffset].Target as FUnitOpHandle;
+                    // The summary pointer is the address of the pinned object in gchSummary, which
                     // stays valid only while that handle is held.
-                    LineForts[lclPlacOffset].MyFUnitOpHandle.MyUnitOPSummary = (UnitOpSummary*)UOSummary[lclPlacOffset].AddrOfPinnedObject();
+                    LineForts[lclPlacOffset].MyFUnitOpHandle.MyUnitOPSummary = (UnitOpSummary*)gchSummary[lclPlacOffset].AddrOfPinnedObject();
 
 
 
 
-                    FUnitOpHandleInt FstructInt = new FUnitOpHandleInt();
-                    FstructInt.MyUnitOPSummary = LineForts[lclPlacOffset].MyFUnitOpHandle.MyUnitOPSummary;
+                    FUnitOpHandleInt handleInt = new FUnitOpHandleInt();
+                    handleInt.MyUnitOPSummary = LineForts[lclPlacOffset].MyFUnitOpHandle.MyUnitOPSummary;
 
 
 
-                    LineForts[lclPlacOffset].MyFUnitOpHandle.FirstCHM = gchCHM1[lclPlacOffset].Target as FCHM;
-                    LineForts[lclPlacOffset].MyFUnitOpHandle.FirstCHM.MyFBoundaryCondition = (FBoundaryCondition*)gchCHM3[lclPlacOffset].AddrOfPinnedObject();
+                    LineForts[lclPlacOffset].MyFUnitOpHandle.FirstCHM = gchFirstCHM[lclPlacOffset].Target as FCHM;
+                    LineForts[lclPlacOffset].MyFUnitOpHandle.FirstCHM.MyFBoundaryCondition = (FBoundaryCondition*)gchFirstCHMBC[lclPlacOffset].AddrOfPinnedObject();
 
-                    FstructInt.FirstCHM = gchCHM1[lclPlacOffset].AddrOfPinnedObject();
+                    handleInt.FirstCHM = gchFirstCHM[lclPlacOffset].AddrOfPinnedObject();
 
 
 
-                    LineForts[lclPlacOffset].MyFUnitOpHandle.LastCHM = gchCHM2[lclPlacOffset].Target as FCHM;
-                    LineForts[lclPlacOffset].MyFUnitOpHandle.LastCHM.MyFBoundaryCondition = (FBoundaryCondition*)gchPP[lclPlacOffset].AddrOfPinnedObject();
+                    LineForts[lclPlacOffset].MyFUnitOpHandle.LastCHM = gchLastCHM[lclPlacOffset].Target as FCHM;
+                    LineForts[lclPlacOffset].MyFUnitOpHandle.LastCHM.MyFBoundaryCondition = (FBoundaryCondition*)gchLastCHMBC[lclPlacOffset].AddrOfPinnedObject();
 
-                    FstructInt.LastCHM = gchCHM2[lclPlacOffset].AddrOfPinnedObject();
+                    handleInt.LastCHM = gchLastCHM[lclPlacOffset].AddrOfPinnedObject();
 
 
 
 
                     // The side CHM is linked only when the unit allocated a handle for it.
-                    // Otherwise SideCHM in FstructInt keeps its default.
-                    if (gchForts[lclPlacOffset].IsAllocated)
+                    // Otherwise SideCHM in handleInt keeps its default.
+                    if (gchSideCHM[lclPlacOffset].IsAllocated)
                     {
 
-                        LineForts[lclPlacOffset].MyFUnitOpHandle.SideCHM = gchForts[lclPlacOffset].Target as FCHM;
-                        LineForts[lclPlacOffset].MyFUnitOpHandle.SideCHM.MyFBoundaryCondition = (FBoundaryCondition*)gchSumm[lclPlacOffset].AddrOfPinnedObject();
+                        LineForts[lclPlacOffset].MyFUnitOpHandle.SideCHM = gchSideCHM[lclPlacOffset].Target as FCHM;
+                        LineForts[lclPlacOffset].MyFUnitOpHandle.SideCHM.MyFBoundaryCondition = (FBoundaryCondition*)gchSideCHMBC[lclPlacOffset].AddrOfPinnedObject();
 
-                        FstructInt.SideCHM = gchForts[lclPlacOffset].AddrOfPinnedObject();
+                        handleInt.SideCHM = gchSideCHM[lclPlacOffset].AddrOfPinnedObject();
 
                     }
 
-                    // FstructInt is pinned so its address can be stored in PipeLines. The pin is
+                    // handleInt is pinned so its address can be stored in PipeLines. The pin is
                     // released in the cleanup loop after the native call.
-                    gchBoundary[lclPlacOffset] = GCHandle.Alloc(FstructInt, GCHandleType.Pinned);
+                    gchUnitOpHandleInt[lclPlacOffset] = GCHandle.Alloc(handleInt, GCHandleType.Pinned);
 
 
 
-                    PipeLines[lclPlacOffset].MyFUnitOpHandle = gchBoundary[lclPlacOffset].AddrOfPinnedObject();
+                    PipeLines[lclPlacOffset].MyFUnitOpHandle = gchUnitOpHandleInt[lclPlacOffset].AddrOfPinnedObject();
 
                     PipeLines[lclPlacOffset].NetworkDimension = LineForts[lclPlacOffset].NetworkDimension;
                     PipeLines[lclPlacOffset].NetworkID = LineForts[lclPlacOffset].NetworkID;
@@ -1785,10 +1761,10 @@ namespace BelneLia.Hydraulics.Composition
                 // The whole PipeLines array is pinned, and the address of its first element goes
                 // to the engine. Only slot 0 of gchPipeLines is used.
                 gchPipeLines[0] = GCHandle.Alloc(PipeLines, GCHandleType.Pinned);
-                E = this.SolveInFortran(gchPipeLines[0].AddrOfPinnedObject());
+                errorCode = this.SolveInFortran(gchPipeLines[0].AddrOfPinnedObject());
 
-                // The initialised flag is set as soon as the native call returns, before E is
-                // examined.
+                // The initialised flag is set as soon as the native call returns, before errorCode
+                // is examined.
                 if (!lc_isInitialised)
                 {
                     base.IsInitialised = true;
@@ -1805,88 +1781,88 @@ namespace BelneLia.Hydraulics.Composition
                     var UO = (UnitOpPlac)mActiveUnitOps[count].SolverUnitOp;
                     // Results are copied back into the streams before any geometry or stream
                     // handle is released.
-                    UO.RestoreStreamFromFStream(gchSum, gchMixS, lclPlacOffset);
+                    UO.RestoreStreamFromFStream(gchFFace, gchFCell, lclPlacOffset);
                     lclPlacOffset += UO.PlacUnitCount;
                     count += 1;
                 }
                 int index = 0;
                 count = 0;
-                int upperBound = gchSum.GetUpperBound(0) + 1;
+                int upperBound = gchFFace.GetUpperBound(0) + 1;
                 while (count < upperBound)
                 {
                     lclPlacOffset = 0;
-                    while (lclPlacOffset < gchSum[count].GetUpperBound(0) + 1)
+                    while (lclPlacOffset < gchFFace[count].GetUpperBound(0) + 1)
                     {
-                        if (gchSum[count][lclPlacOffset].IsAllocated)
+                        if (gchFFace[count][lclPlacOffset].IsAllocated)
                         {
-                            gchSum[count][lclPlacOffset].Free();
-                            gchMixS[count][lclPlacOffset].Free();
-                            gchBndryCondPress[count][lclPlacOffset].Free();
-                            gchGeom[count][lclPlacOffset].Free();
+                            gchFFace[count][lclPlacOffset].Free();
+                            gchFCell[count][lclPlacOffset].Free();
+                            gchPDiameter[count][lclPlacOffset].Free();
+                            gchConstDiameter[count][lclPlacOffset].Free();
                         }
                         lclPlacOffset += 1;
                     }
                     count += 1;
                 }
-                if (GCidenties.IsAllocated)
+                if (gchIdentities.IsAllocated)
                 {
-                    GCidenties.Free();
+                    gchIdentities.Free();
                 }
-                if (GCmws.IsAllocated)
+                if (gchMolWeights.IsAllocated)
                 {
-                    GCmws.Free();
+                    gchMolWeights.Free();
                 }
-                // This cleanup runs before E is checked, so a nonzero engine code still releases
-                // the pins. An exception thrown earlier in the method skips it.
+                // This cleanup runs before errorCode is checked, so a nonzero engine code still
+                // releases the pins. An exception thrown earlier in the method skips it.
                 while (index < gchPipeLines.GetUpperBound(0) + 1)
                 {
-                    if (gchBoundary[index].IsAllocated)
+                    if (gchUnitOpHandleInt[index].IsAllocated)
                     {
-                        gchBoundary[index].Free();
+                        gchUnitOpHandleInt[index].Free();
                     }
-                    if (gchCHM1[index].IsAllocated)
+                    if (gchFirstCHM[index].IsAllocated)
                     {
-                        gchCHM1[index].Free();
+                        gchFirstCHM[index].Free();
                     }
                     if (gchPipeLines[index].IsAllocated)
                     {
                         gchPipeLines[index].Free();
                     }
-                    if (gchForts[index].IsAllocated)
+                    if (gchSideCHM[index].IsAllocated)
                     {
-                        gchForts[index].Free();
+                        gchSideCHM[index].Free();
                     }
-                    if (gchSumm[index].IsAllocated)
+                    if (gchSideCHMBC[index].IsAllocated)
                     {
-                        gchSumm[index].Free();
+                        gchSideCHMBC[index].Free();
                     }
-                    if (stream1[index].IsAllocated)
+                    if (gchUnitOpHandle[index].IsAllocated)
                     {
-                        stream1[index].Free();
+                        gchUnitOpHandle[index].Free();
                     }
-                    if (stream2[index].IsAllocated)
+                    if (gchMDO[index].IsAllocated)
                     {
-                        stream2[index].Free();
+                        gchMDO[index].Free();
                     }
-                    if (UOSummary[index].IsAllocated)
+                    if (gchSummary[index].IsAllocated)
                     {
-                        UOSummary[index].Free();
+                        gchSummary[index].Free();
                     }
-                    if (gchCHM2[index].IsAllocated)
+                    if (gchLastCHM[index].IsAllocated)
                     {
-                        gchCHM2[index].Free();
+                        gchLastCHM[index].Free();
                     }
-                    if (gchPP[index].IsAllocated)
+                    if (gchLastCHMBC[index].IsAllocated)
                     {
-                        gchPP[index].Free();
+                        gchLastCHMBC[index].Free();
                     }
-                    if (gchCHM3[index].IsAllocated)
+                    if (gchFirstCHMBC[index].IsAllocated)
                     {
-                        gchCHM3[index].Free();
+                        gchFirstCHMBC[index].Free();
                     }
-                    if (StreamSummary[index].IsAllocated)
+                    if (gchBasicUnitOp[index].IsAllocated)
                     {
-                        StreamSummary[index].Free();
+                        gchBasicUnitOp[index].Free();
                     }
                     ++index;
                 }
@@ -1898,13 +1874,13 @@ namespace BelneLia.Hydraulics.Composition
                     UO.GCFree();
                     ++count;
                 }
-                if (E != 0)
+                if (errorCode != 0)
                 {
                     // The native routine receives the builder's capacity, 59, as its length limit
                     // for the message.
-                    StringBuilder handling = new StringBuilder(59);
-                    AHD_GETERRORMSG(ref E, handling, handling.Capacity);
-                    ((StringProperty)this.solverStatus[0]).Value = AHResources.Resources.ErrorCode + E.ToString() + ", " + handling;
+                    StringBuilder errorMessage = new StringBuilder(59);
+                    AHD_GETERRORMSG(ref errorCode, errorMessage, errorMessage.Capacity);
+                    ((StringProperty)this.solverStatus[0]).Value = AHResources.Resources.ErrorCode + errorCode.ToString() + ", " + errorMessage;
                     // The message is stored in the solver status before it is thrown. The outer
                     // catch wraps it in a MethodFailed exception that names FSolve.
                     throw new Exception(((StringProperty)this.solverStatus[0]).Value);
