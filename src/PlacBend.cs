@@ -69,7 +69,7 @@ namespace BelneLia.Hydraulics.Composition
                     }
                     else if (this.mSpecificFittingProps[i].Type == PropertyType.PROP_TYPE_INTEGER)
                     {
-                        fixedProp.Value = (double)(this.mSpecificFittingProps[i] as IntegerProperty).Value;
+                        fixedProp.Value = (this.mSpecificFittingProps[i] as IntegerProperty).Value;
                     }
                 }
             }

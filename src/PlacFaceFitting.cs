@@ -132,7 +132,7 @@ namespace BelneLia.Hydraulics.Composition
                     if ((freePropDesc == Hydraulics.AHResources.Resources.PressureDropMethod ) ||
                         (freePropDesc == Hydraulics.AHResources.Resources.CalculationMethod))
                     {
-                        int val = (int)(freeProp as EnumProperty).Value;
+                        int val = (freeProp as EnumProperty).Value;
                         // Stored cases may carry codes 12, 18 or 19, which are not offered any
                         // more; these load as HTFS instead of an invalid enum value.
                         if (( val == ObsoleteMethodA ) ||
@@ -248,13 +248,10 @@ namespace BelneLia.Hydraulics.Composition
                     this.boundaryCondition[i].SetFluidForFortranBC();
                 }
 
-                int NumberOfPointsAfterSolver = ((UnitOp as IPointValueGet)).NumberOfPointsStored - 1;
-
                 UnitOpSolver aSolverUnitOp = this.UnitOp.SolverUnitOp;
 
-                // Overwrites the point count from the line above; the grid's upper bound marks the
-                // last point, which is 1 on the two-point grid.
-                NumberOfPointsAfterSolver = (aSolverUnitOp as UnitOpPlac).ComputationalDomain.MyComputationalGrid.GetUpperBound(0);
+                // The grid's upper bound marks the last point, which is 1 on the two-point grid.
+                int NumberOfPointsAfterSolver = (aSolverUnitOp as UnitOpPlac).ComputationalDomain.MyComputationalGrid.GetUpperBound(0);
                 (aSolverUnitOp as UnitOpPlac).ComputationalDomain[0].MyFCHM.BeginninOfGrid = true;
                 (aSolverUnitOp as UnitOpPlac).ComputationalDomain[NumberOfPointsAfterSolver].MyFCHM.EndOfGrid = true;
                 (aSolverUnitOp as UnitOpPlac).ComputationalDomain.RestoreFCHM(gcHandleSummary[iPlac], FixedMDO, NPhases);
@@ -312,22 +309,22 @@ namespace BelneLia.Hydraulics.Composition
                 this.UnitOpDirty = false;
             }
             i = 0;
-            CCHM LeftCCHM = null;
+            CCHM RightCCHM = null;
             // set connectity of grid
             for (i = 0; i < this.ComputationalDomain.MyComputationalGrid.GetUpperBound(0); i++)
             {
-                LeftCCHM = this.ComputationalDomain[ i+1 ];
-                this.ComputationalDomain[ i ].ConnectRightCHM(ref LeftCCHM);
+                RightCCHM = this.ComputationalDomain[ i+1 ];
+                this.ComputationalDomain[ i ].ConnectRightCHM(ref RightCCHM);
                 this.ComputationalDomain.GCHandleRight[ i ] = GCHandle.Alloc(this.ComputationalDomain[ i ].MyCConnectivity.MyRightCCHM.MyFCHM, GCHandleType.Pinned);
             }
 
             i = 0;
-            CCHM RightCCHM = null;
+            CCHM LeftCCHM = null;
             // set connectity of grid
             for ( i = 0; i < this.ComputationalDomain.MyComputationalGrid.GetUpperBound( 0 ); i++ )
             {
-                RightCCHM = this.ComputationalDomain[ i  ];
-                this.ComputationalDomain[ i + 1 ].ConnectLeftCHM( ref RightCCHM);
+                LeftCCHM = this.ComputationalDomain[ i  ];
+                this.ComputationalDomain[ i + 1 ].ConnectLeftCHM( ref LeftCCHM);
                 this.ComputationalDomain.GCHandleLeft[ i + 1 ] = GCHandle.Alloc( this.ComputationalDomain[ i + 1 ].MyCConnectivity.MyLeftCCHM.MyFCHM, GCHandleType.Pinned );
             }
 

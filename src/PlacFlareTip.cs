@@ -1,12 +1,10 @@
 using System;
-using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using BelneLia.Hydraulics.PropertyUtilities;
 using BelneLia.Hydraulics.Data;
 using BelneLia.Hydraulics.Framework;
 using PF = BelneLia.Hydraulics.PipeFittingServer;
 using SpecificProperty = BelneLia.Hydraulics.Data;
-using System.IO;
 
 namespace BelneLia.Hydraulics.Composition
 {
@@ -33,14 +31,12 @@ namespace BelneLia.Hydraulics.Composition
             tmpstr[0] = AHResources.Resources.PressureCurveCalc;
             tmpstr[1] = AHResources.Resources.FFStatic;
             tmpstr[2] = AHResources.Resources.FFTotal;
-            iEnum = new int[iPressDropCnt];
-             //These numbers must match the following PF enums (see "FlareTip.cs" in project "PipeFittingServer"):  
-            //15 = MethodType.FittingData,    16 = MethodType.UserTotalF,     17 = MethodType.UserStaticF,  
-            iEnum[0] = 15;
+            iEnum[0] = (int)PF.MethodType.FittingData;
             // The display order (curve, static, total) differs from the numeric order, so index 1
-            // maps to 17 and index 2 to 16; keep each string paired with its enum value.
-            iEnum[1] = 17;
-            iEnum[2] = 16;
+            // maps to UserStaticF and index 2 to UserTotalF; keep each string paired with its enum
+            // value.
+            iEnum[1] = (int)PF.MethodType.UserStaticF;
+            iEnum[2] = (int)PF.MethodType.UserTotalF;
 
             for (int i = 0; i < iPressDropCnt; i++)
             {

@@ -64,12 +64,12 @@ namespace BelneLia.Hydraulics.Composition
         internal override PipeFitting GetPipeFitting()
         {
             double boreDiameter = (this.UnitOp as Orifice).ThroatDiameter.Value;
-            double oriDiameter = this.UnitOp.PortCollection.Item(0).Diameter.Value;
+            double pipeDiameter = this.UnitOp.PortCollection.Item(0).Diameter.Value;
             double plateThickness = (this.UnitOp as Orifice).PlateThickness.Value;
             IFlowStream upStream = this.UnitOp.PortCollection.Item(0).FlowStream;
             IFlowStream dwnStream = this.UnitOp.PortCollection.Item(1).FlowStream;
             
-            BelneLia.Hydraulics.PipeFittingServer.Orifice aFitting = new BelneLia.Hydraulics.PipeFittingServer.Orifice(oriDiameter, boreDiameter,
+            BelneLia.Hydraulics.PipeFittingServer.Orifice aFitting = new BelneLia.Hydraulics.PipeFittingServer.Orifice(pipeDiameter, boreDiameter,
                 plateThickness, upStream, dwnStream);
             aFitting.MethodPackage = (MethodType)this.mPressureDropCorr.Value;
             return aFitting;

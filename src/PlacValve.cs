@@ -158,7 +158,7 @@ namespace BelneLia.Hydraulics.Composition
                 // This is mass flux (mass flow over area), not a volumetric velocity.
                 double fittingVelocity = inFlowStream.MassFlowrate.Value / portArea;
 
-                if (((UnitOp as Valve)).ModelFormLossInDynamics)
+                if ((UnitOp as Valve).ModelFormLossInDynamics)
                 {
                     frictionFactor = fittingValve.getKFactor(inFlowStream, fittingVelocity);
                 }
