@@ -167,8 +167,8 @@ namespace BelneLia.Hydraulics.Composition
 			int ctr = 0;
 			for (int i = 0; i < nseg; i++)
 			{
-				PipeSegment PipeSeg1 = (UnitOp as MultiSegPipe).GetPipeSegment(i) as PipeSegment;
-				UnitOpPlac up = (PipeSeg1 as UnitOp).SolverUnitOp as UnitOpPlac;
+				PipeSegment pipeSeg = (UnitOp as MultiSegPipe).GetPipeSegment(i) as PipeSegment;
+				UnitOpPlac up = (pipeSeg as UnitOp).SolverUnitOp as UnitOpPlac;
 				FortranMDO[] mdoX = new FortranMDO[up.PlacCount];
 				for (int j = 0; j < up.PlacCount; j++)
 				{
@@ -190,8 +190,8 @@ namespace BelneLia.Hydraulics.Composition
 			int ctr = 0;int cnt = iPlac;
 			for (int i = 0; i < nseg; i++)
 			{
-				PipeSegment PipeSeg1 = (UnitOp as MultiSegPipe).GetPipeSegment(i) as PipeSegment;
-				UnitOpPlac up = (PipeSeg1 as UnitOp).SolverUnitOp as UnitOpPlac;
+				PipeSegment pipeSeg = (UnitOp as MultiSegPipe).GetPipeSegment(i) as PipeSegment;
+				UnitOpPlac up = (pipeSeg as UnitOp).SolverUnitOp as UnitOpPlac;
 				FortranMDO[] mdoX = new FortranMDO[up.PlacCount];
 				for (int j = 0; j < up.PlacCount; j++)
 				{
@@ -223,14 +223,14 @@ namespace BelneLia.Hydraulics.Composition
 			{
 				PipeSegment ps = (UnitOp as MultiSegPipe).GetPipeSegment(i) as PipeSegment;
 				UnitOpPlac up = (ps as UnitOp).SolverUnitOp as UnitOpPlac;
-				IUnitOp up2 = null;
-				(UnitOp as MultiSegPipe).GetUnitOpConnectedToPipeSeg(i, 0, ref up2);
-				if (up2 != null)
-				up.RestoreConnection(up2.SolverUnitOp as UnitOpPlac);
-				IUnitOp up3 = null;
-				(UnitOp as MultiSegPipe).GetUnitOpConnectedToPipeSeg(i, 1, ref up3);
-				if (up3 != null)
-					up.RestoreConnection(up3.SolverUnitOp as UnitOpPlac);
+				IUnitOp atEnd0 = null;
+				(UnitOp as MultiSegPipe).GetUnitOpConnectedToPipeSeg(i, 0, ref atEnd0);
+				if (atEnd0 != null)
+				up.RestoreConnection(atEnd0.SolverUnitOp as UnitOpPlac);
+				IUnitOp atEnd1 = null;
+				(UnitOp as MultiSegPipe).GetUnitOpConnectedToPipeSeg(i, 1, ref atEnd1);
+				if (atEnd1 != null)
+					up.RestoreConnection(atEnd1.SolverUnitOp as UnitOpPlac);
 
 			}
 
@@ -241,8 +241,8 @@ namespace BelneLia.Hydraulics.Composition
 			int cnt = iPlac;
 			for (int i = 0; i < nseg; i++)
 			{
-				PipeSegment PipeSeg1 = (UnitOp as MultiSegPipe).GetPipeSegment(i) as PipeSegment;
-				UnitOpPlac up = (PipeSeg1 as UnitOp).SolverUnitOp as UnitOpPlac;
+				PipeSegment pipeSeg = (UnitOp as MultiSegPipe).GetPipeSegment(i) as PipeSegment;
+				UnitOpPlac up = (pipeSeg as UnitOp).SolverUnitOp as UnitOpPlac;
 				up.RestoreStreamFromFStream(gcRefMyFFace, gcRefMyFCell, cnt);
 				cnt++;
 			}
@@ -256,10 +256,10 @@ namespace BelneLia.Hydraulics.Composition
 		{
 			bool res = true;
 			bool res1 = true;
-			MultiSegPipe ps = UnitOp as MultiSegPipe;
-			for (int i = 0; i < ps.NumberOfSegments; i++)
+			MultiSegPipe msp = UnitOp as MultiSegPipe;
+			for (int i = 0; i < msp.NumberOfSegments; i++)
 			{
-				res1 = ((ps.GetPipeSegment(i) as UnitOp).SolverUnitOp as PlacPipeSegment).CheckPointValues(prop, cspres, cstemp, fxalpha, isInit);
+				res1 = ((msp.GetPipeSegment(i) as UnitOp).SolverUnitOp as PlacPipeSegment).CheckPointValues(prop, cspres, cstemp, fxalpha, isInit);
 				res &= res1;
 			}
 
@@ -273,10 +273,10 @@ namespace BelneLia.Hydraulics.Composition
 		{
 			bool res = true;
 			bool res1 = true;
-			MultiSegPipe ps = UnitOp as MultiSegPipe;
-			for (int i = 0; i < ps.NumberOfSegments; i++)
+			MultiSegPipe msp = UnitOp as MultiSegPipe;
+			for (int i = 0; i < msp.NumberOfSegments; i++)
 			{
-				res1 = ((ps.GetPipeSegment(i) as UnitOp).SolverUnitOp as PlacPipeSegment).CheckBoundary(prop, cspres, cstemp, fxalpha, isInit, CalcDisplay, nphs, oldPressure, relaxFactor);
+				res1 = ((msp.GetPipeSegment(i) as UnitOp).SolverUnitOp as PlacPipeSegment).CheckBoundary(prop, cspres, cstemp, fxalpha, isInit, CalcDisplay, nphs, oldPressure, relaxFactor);
 				res &= res1;
 			}
 

@@ -103,9 +103,9 @@ namespace BelneLia.Hydraulics.Composition
         {
             // The summary is built around the already pinned segment handle, so that handle must
             // stay allocated for as long as the summary is in use.
-            Simple_segment custroctSimpleSegment = (Simple_segment)CreateUnitOpSummary();
-            gcHandleBasicUnitOp[iPlac] = GCHandle.Alloc(custroctSimpleSegment, GCHandleType.Pinned);
-            UnitOpSummary cstructPipeLineSummary = new UnitOpSummary(ref custroctSimpleSegment, ref gcHandleBasicUnitOp[iPlac]);
+            Simple_segment cstructSimpleSegment = (Simple_segment)CreateUnitOpSummary();
+            gcHandleBasicUnitOp[iPlac] = GCHandle.Alloc(cstructSimpleSegment, GCHandleType.Pinned);
+            UnitOpSummary cstructPipeLineSummary = new UnitOpSummary(ref cstructSimpleSegment, ref gcHandleBasicUnitOp[iPlac]);
             
             gcHandleSummary[iPlac] = GCHandle.Alloc(cstructPipeLineSummary, GCHandleType.Pinned);
         }
@@ -198,8 +198,8 @@ namespace BelneLia.Hydraulics.Composition
             int iPoint = 0;
             int iPointValue = 0;
             bool first = true;
-            // The value -32767 only seeds the comparison and is overwritten before it is used.
-            double AmbientTemperatureOfPipePoint = -32767;
+            // FEMPTY only seeds the comparison and is overwritten before it is used.
+            double AmbientTemperatureOfPipePoint = RealValue.FEMPTY;
             if (ComputationalDomain != null)
             {
                 for (; iPoint <= ComputationalDomain.MyComputationalGrid.GetUpperBound(0); iPoint++)
@@ -230,8 +230,6 @@ namespace BelneLia.Hydraulics.Composition
         {
             try
             {
-                IFluidPort portSource = UnitOp.PortCollection.Item(0);
-                IFluidPort portMain = UnitOp.PortCollection.Item(1);
                 int port = 0;
                 for (; port < UnitOp.PortCollection.Count; port++)
                 {

@@ -32,18 +32,18 @@ namespace BelneLia.Hydraulics.Composition
 		{
 			get {
 				// One cell plus three points gives 4, matching the four grid entries.
-				int iFileceilCount = 1;
-				int ipointCount = 3;
-				return  iFileceilCount + ipointCount;
+				int cellCount = 1;
+				int pointCount = 3;
+				return  cellCount + pointCount;
 			}
 		}
 		public override int SimplePipeCount
 		{
 			get
 			{
-				int iFileceilCount = 1;
-				int ipointCount = 3;
-				return iFileceilCount + ipointCount;
+				int cellCount = 1;
+				int pointCount = 3;
+				return cellCount + pointCount;
 			}
 		}
 		/// <summary>
@@ -153,13 +153,13 @@ namespace BelneLia.Hydraulics.Composition
 				ComputationalDomain.GCHandleLeft = new GCHandle[NumberOfCell + 2];
 				ComputationalDomain.GCHandleRight = new GCHandle[NumberOfCell + 2];
 				ComputationalDomain.GCHandleSide = new GCHandle[NumberOfCell + 2];
-				bool bComputationalDomainCell = true;
+				bool isFace = true;
 				// Produces face 0 at the inlet diameter, cell 1, and face 2 at the outlet
 				// diameter. Forcing the flag after ic reaches 3 makes entry 3 a face as well, at
 				// the outlet diameter.
 				while (ic < NumberOfCell + 2)
 				{
-					if (bComputationalDomainCell)
+					if (isFace)
 					{
 						ComputationalDomain[ic].MyCompDomain = new Face();
 						if (ic == 0)
@@ -172,7 +172,7 @@ namespace BelneLia.Hydraulics.Composition
 						ComputationalDomain[ic].MyCompDomain.Roughness = 0.0;
 						ComputationalDomain[ic].MyCompDomain.InternalTemperature = WaterTemperature; // K
 						ComputationalDomain[ic].MyCompDomain.DistanceFromBeginningOfUnitOp = 0.0;		// m
-						bComputationalDomainCell = false;
+						isFace = false;
 					}
 					else
 					{
@@ -184,11 +184,11 @@ namespace BelneLia.Hydraulics.Composition
 						ComputationalDomain[ic].MyCompDomain.InternalTemperature = WaterTemperature; // K
 						ComputationalDomain[ic].MyCompDomain.DistanceFromBeginningOfUnitOp = 0.0;		// m
 						((Cell)ComputationalDomain[ic].MyCompDomain).Lenght = D1 *100;						// m
-						bComputationalDomainCell = true;
+						isFace = true;
 					}
 					ic++;
 					if (ic == 3)
-						bComputationalDomainCell = true;
+						isFace = true;
 				}
 				ComputationalDomain.MyComputationalGrid[0].mStream =
 										UnitOp.PointValues[InletIndex].FlowStream;
@@ -274,11 +274,11 @@ namespace BelneLia.Hydraulics.Composition
 				boundaryCondition[2].PressureBC();
 				boundaryCondition[2].MycSharpFluid.CopyUtilityStream(boundaryCondition[2].mFlowStream);
 				boundaryCondition[2].SetFluidForFortranBC();
-				UnitOpSolver theBaseClass = UnitOp.SolverUnitOp;
-				(theBaseClass as UnitOpPlac).ComputationalDomain[0].MyFCHM.BeginninOfGrid = true;
-				(theBaseClass as UnitOpPlac).ComputationalDomain[2].MyFCHM.EndOfGrid = true;
-				(theBaseClass as UnitOpPlac).ComputationalDomain[3].MyFCHM.EndOfGrid = true;
-				(theBaseClass as UnitOpPlac).ComputationalDomain.RestoreFCHM(gcHandleSummary[iPlac],FixedMDO,NPhases);
+				UnitOpSolver solverUnitOp = UnitOp.SolverUnitOp;
+				(solverUnitOp as UnitOpPlac).ComputationalDomain[0].MyFCHM.BeginninOfGrid = true;
+				(solverUnitOp as UnitOpPlac).ComputationalDomain[2].MyFCHM.EndOfGrid = true;
+				(solverUnitOp as UnitOpPlac).ComputationalDomain[3].MyFCHM.EndOfGrid = true;
+				(solverUnitOp as UnitOpPlac).ComputationalDomain.RestoreFCHM(gcHandleSummary[iPlac],FixedMDO,NPhases);
 			}
 			catch (Exception ee)
 			{

@@ -77,8 +77,7 @@ namespace BelneLia.Hydraulics.Composition
             double dRoughness = 0.0;
             double dQ_Wall = 0.0;
 
-            UnitOpSummary.Simple_segment qq = new UnitOpSummary.Simple_segment(dLength, dRoughness, dExitDia, dQ_Wall);
-            return qq;
+            return new UnitOpSummary.Simple_segment(dLength, dRoughness, dExitDia, dQ_Wall);
         }
 
         internal override void AllocateSummaryGCHandle(System.Runtime.InteropServices.GCHandle[] gcHandleBasicUnitOp, System.Runtime.InteropServices.GCHandle[] gcHandleSummary, int iPlac)
@@ -99,7 +98,7 @@ namespace BelneLia.Hydraulics.Composition
         internal override void SetComputationalDomain()
         {
             int nPts = 1;
-            double My_D = UnitOp.PortCollection.Item(1).Diameter.Value; ; 
+            double My_D = UnitOp.PortCollection.Item(1).Diameter.Value;
             double My_L = GetValveLengthForDyn();
             double My_Eps = 0.0; 
             double My_Theta = 0.0; 
@@ -172,8 +171,8 @@ namespace BelneLia.Hydraulics.Composition
             // none was entered.
             if ((this.UnitOp as Framework.Source).FlangeDiameter.Value != RealValue.FEMPTY)
             {
-                Double rad = (this.UnitOp as Framework.Source).FlangeDiameter.Value;
-                ComputationalDomain.GetFirstFace().MyCompDomain.Diameter = rad;
+                Double flangeDiameter = (this.UnitOp as Framework.Source).FlangeDiameter.Value;
+                ComputationalDomain.GetFirstFace().MyCompDomain.Diameter = flangeDiameter;
             }
         }
 
@@ -182,10 +181,6 @@ namespace BelneLia.Hydraulics.Composition
         {
             try
             {
-                // Port 0 is named outPort and port 1 inPort here, even though GetValveLengthForDyn
-                // treats port 1 as the exit.
-                Framework.IPort outPort = UnitOp.PortCollection.Item(0);
-                Framework.IPort inPort = UnitOp.PortCollection.Item(1);
                 for (int i = 0; i < UnitOp.PortCollection.Count; i++)
                 {
                     this.boundaryCondition[i].InstanciateFluidFortran(NPhases);
@@ -198,14 +193,14 @@ namespace BelneLia.Hydraulics.Composition
                 {
                     this.boundaryCondition[i].SetFluidForFortranBC();
                 }
-                object unitOp = this.UnitOp.SolverUnitOp;
+                object solverUnitOp = this.UnitOp.SolverUnitOp;
                 // Upper bound of the grid, so the first and last entries are flagged as the ends
                 // of the grid before the restore.
-                int iBndFace = (unitOp as UnitOpPlac).ComputationalDomain.MyComputationalGrid.GetUpperBound(0);
-                (unitOp as UnitOpPlac).ComputationalDomain[0].MyFCHM.BeginninOfGrid = true;
-                (unitOp as UnitOpPlac).ComputationalDomain[iBndFace].MyFCHM.EndOfGrid = true;
+                int iBndFace = (solverUnitOp as UnitOpPlac).ComputationalDomain.MyComputationalGrid.GetUpperBound(0);
+                (solverUnitOp as UnitOpPlac).ComputationalDomain[0].MyFCHM.BeginninOfGrid = true;
+                (solverUnitOp as UnitOpPlac).ComputationalDomain[iBndFace].MyFCHM.EndOfGrid = true;
 
-                (unitOp as UnitOpPlac).ComputationalDomain.RestoreFCHM(gcHandleSummary[iPlac], FixedMDO, NPhases);
+                (solverUnitOp as UnitOpPlac).ComputationalDomain.RestoreFCHM(gcHandleSummary[iPlac], FixedMDO, NPhases);
 
             }
             catch (Exception ex)
