@@ -69,8 +69,8 @@ namespace BelneLia.Hydraulics.Composition
             }
         }
         /// <summary>
-        /// The grid is face, cell, face, cell. Grid 0 is the inlet face, grid 1 the body cell, grid
-        /// 2 the run outlet face, and grid 3 the branch cell.
+        /// The grid is face, cell, face, face. Grid 0 is the inlet face, grid 1 the body cell, grid
+        /// 2 the run outlet face, and grid 3 the branch face.
         /// </summary>
         internal void SetComputationalDomainTJunction()
         {
@@ -95,10 +95,10 @@ namespace BelneLia.Hydraulics.Composition
                 ComputationalDomain.GCHandleLeft = new GCHandle[4];
                 ComputationalDomain.GCHandleRight = new GCHandle[4];
                 ComputationalDomain.GCHandleSide = new GCHandle[4];
-                bool reInit = true;
+                bool isFace = true;
                 while (iL < 4)
                 {
-                    if (reInit)
+                    if (isFace)
                     {
                         ComputationalDomain[iL].MyCompDomain = new Face();
                         if (iL == 0)
@@ -117,7 +117,7 @@ namespace BelneLia.Hydraulics.Composition
                         ComputationalDomain[iL].MyCompDomain.Roughness = 0;
                         ComputationalDomain[iL].MyCompDomain.InternalTemperature = tempFluid;
                         ComputationalDomain[iL].MyCompDomain.DistanceFromBeginningOfUnitOp = 0;
-                        reInit = false;
+                        isFace = false;
                     }
                     else
                     {
@@ -138,15 +138,15 @@ namespace BelneLia.Hydraulics.Composition
                         // A cell is 100 body diameters long.
                         cell.Lenght = bodyDiameter * 100;
 
-                        reInit = true;
+                        isFace = true;
                     }
 
                     iL++;
-                    // Reset at index 3 stops the alternation from producing a face there; this
-                    // block places a cell at grid 3 whenever that index is reached.
+                    // Forcing the flag at index 3 makes grid 3 a face as well, after the face at
+                    // grid 2.
                     if (iL == 3)
                     {
-                        reInit = true;
+                        isFace = true;
                     }
                 }
 
@@ -163,13 +163,13 @@ namespace BelneLia.Hydraulics.Composition
 
                 // Grid 1 takes its fluid from the first point whose net mass flow into the tee is
                 // positive, tried in the order 1, 2, then 0.
-                int i1 = 1; // point value of the first port number
-                IFlowStream fs1 = UnitOp.PointValues[i1].FlowStream;
-                double fs1Flow = 0.0;
+                int iPoint = 1; // point value of the first port number
+                IFlowStream pointStream = UnitOp.PointValues[iPoint].FlowStream;
+                double pointFlow = 0.0;
 
-                for (int j = 1; j <= fs1.NumberOfPhases; j++)
+                for (int j = 1; j <= pointStream.NumberOfPhases; j++)
                 {
-                    fs1Flow += (fs1.GetPhaseByID(j) as IHydraulicPhase).MassFlowRate.Value;
+                    pointFlow += (pointStream.GetPhaseByID(j) as IHydraulicPhase).MassFlowRate.Value;
                 }
 
                 // get connected object
@@ -185,7 +185,7 @@ namespace BelneLia.Hydraulics.Composition
                     // if the port is inlet, the flow is considered negative, so correcting the sign.
                     if (port == connectedObj.PortCollection.Item(1))
                     {
-                        fs1Flow = -fs1Flow;
+                        pointFlow = -pointFlow;
                     }
                 }
                 else
@@ -196,60 +196,60 @@ namespace BelneLia.Hydraulics.Composition
                     connectedObj.WhatTypeUnitOp(ref type);
                     if (type == "PipeSegment" && port == connectedObj.PortCollection.Item(1))
                     {
-                        fs1Flow = -fs1Flow;
+                        pointFlow = -pointFlow;
                     }
                 }
 
                 // Negative flow means this port carries flow out of the tee, so point 2 is tried
                 // next.
-                if (fs1Flow < 0)
+                if (pointFlow < 0)
                 {
-                    i1 = 2;
-                    fs1 = UnitOp.PointValues[i1].FlowStream;
-                    fs1Flow = 0.0;
+                    iPoint = 2;
+                    pointStream = UnitOp.PointValues[iPoint].FlowStream;
+                    pointFlow = 0.0;
 
-                    for (int j = 1; j <= fs1.NumberOfPhases; j++)
+                    for (int j = 1; j <= pointStream.NumberOfPhases; j++)
                     {
-                        fs1Flow += (fs1.GetPhaseByID(j) as IHydraulicPhase).MassFlowRate.Value;
+                        pointFlow += (pointStream.GetPhaseByID(j) as IHydraulicPhase).MassFlowRate.Value;
                     }
 
                     // get connected object
                     connectedObj = null;
-                    IPort port1 = UnitOp.PortCollection.Item(2);
-                    port1.GetUnitOpConnected(0, ref connectedObj);
+                    IPort branchPort = UnitOp.PortCollection.Item(2);
+                    branchPort.GetUnitOpConnected(0, ref connectedObj);
                     type = "";
                     connectedObj.WhatTypeUnitOp(ref type);
                     if (type == "PipeSegment")
                     {
                         // if the port is inlet, the flow is considered negative, so correcting the sign.
-                        if (port1 == connectedObj.PortCollection.Item(1))
+                        if (branchPort == connectedObj.PortCollection.Item(1))
                         {
-                            fs1Flow = -fs1Flow;
+                            pointFlow = -pointFlow;
                         }
                     }
                     else
                     {
                         connectedObj = null;
-                        port1.GetUnitOpConnected(1, ref connectedObj);
+                        branchPort.GetUnitOpConnected(1, ref connectedObj);
                         type = "";
                         connectedObj.WhatTypeUnitOp(ref type);
-                        if (type == "PipeSegment" && port1 == connectedObj.PortCollection.Item(1))
+                        if (type == "PipeSegment" && branchPort == connectedObj.PortCollection.Item(1))
                         {
-                            fs1Flow = -fs1Flow;
+                            pointFlow = -pointFlow;
                         }
                     }
 
-                    if (fs1Flow < 0)
+                    if (pointFlow < 0)
                     {
-                        i1 = 0;
+                        iPoint = 0;
                     }
                 }
 
                 // Grid 1 gets clones of the chosen stream and insulation, unlike the other grids,
                 // which share the point value objects.
-                ComputationalDomain.MyComputationalGrid[1].mStream = ((ICloneable)UnitOp.PointValues[i1].FlowStream).Clone() as IFlowStream;
+                ComputationalDomain.MyComputationalGrid[1].mStream = ((ICloneable)UnitOp.PointValues[iPoint].FlowStream).Clone() as IFlowStream;
                 (ComputationalDomain.MyComputationalGrid[1].mStream as IHydraulicFlowStream).SetMassFlowRateCallBack();  //Work Around for MassFlowRate callback
-                ComputationalDomain.MyComputationalGrid[1].mInsulation = ((ICloneable)UnitOp.PointValues[i1].Insulation).Clone() as IInsulation;
+                ComputationalDomain.MyComputationalGrid[1].mInsulation = ((ICloneable)UnitOp.PointValues[iPoint].Insulation).Clone() as IInsulation;
 
                 ComputationalDomain.MyComputationalGrid[2].mStream = UnitOp.PointValues[1].FlowStream;
                 (ComputationalDomain.MyComputationalGrid[2].mStream as IHydraulicFlowStream).SetMassFlowRateCallBack(); //Work Around for MassFlowRate callback
@@ -269,13 +269,10 @@ namespace BelneLia.Hydraulics.Composition
             CCHM NextCCHM;
             // Each link is pinned with its own handle for the native solver, and these handles are
             // not freed in this method.
-            iL = 0;
-            NextCCHM = null;
             NextCCHM = ComputationalDomain[1];
             ComputationalDomain[0].ConnectRightCHM(ref NextCCHM);
             ComputationalDomain.GCHandleRight[0] = GCHandle.Alloc(ComputationalDomain[0].MyCConnectivity.MyRightCCHM.MyFCHM, GCHandleType.Pinned);
 
-            NextCCHM = null;
             NextCCHM = ComputationalDomain[2];
             ComputationalDomain[1].ConnectRightCHM(ref NextCCHM);
             ComputationalDomain.GCHandleRight[1] = GCHandle.Alloc(ComputationalDomain[1].MyCConnectivity.MyRightCCHM.MyFCHM, GCHandleType.Pinned);
@@ -284,19 +281,16 @@ namespace BelneLia.Hydraulics.Composition
             ComputationalDomain[2].ConnectLeftCHM(ref NextCCHM);
             ComputationalDomain.GCHandleLeft[2] = GCHandle.Alloc(ComputationalDomain[2].MyCConnectivity.MyLeftCCHM.MyFCHM, GCHandleType.Pinned);
 
-            NextCCHM = null;
             NextCCHM = ComputationalDomain[0];
             ComputationalDomain[1].ConnectLeftCHM(ref NextCCHM);
             ComputationalDomain.GCHandleLeft[1] = GCHandle.Alloc(ComputationalDomain[1].MyCConnectivity.MyLeftCCHM.MyFCHM, GCHandleType.Pinned);
 
-            NextCCHM = null;
             NextCCHM = ComputationalDomain[3];
             // The branch grid 3 is joined to the body cell through its side link, not through a
             // left or right link.
             ComputationalDomain[1].ConnectSideCHM(ref NextCCHM);
             ComputationalDomain.GCHandleSide[1] = GCHandle.Alloc(ComputationalDomain[1].MyCConnectivity.MySideCCHM.MyFCHM, GCHandleType.Pinned);
 
-            NextCCHM = null;
             NextCCHM = ComputationalDomain[1];
             ComputationalDomain[3].ConnectLeftCHM(ref NextCCHM);
             ComputationalDomain.GCHandleLeft[3] = GCHandle.Alloc(ComputationalDomain[3].MyCConnectivity.MyLeftCCHM.MyFCHM, GCHandleType.Pinned);
@@ -382,7 +376,7 @@ namespace BelneLia.Hydraulics.Composition
 
         internal double GetSwageFrictionFactor(int inPort, int outPort)
         {
-            Swage obj = null;
+            Swage fitting = null;
             double fromD;
             double toD;
             IFlowStream fromFS = null;
@@ -408,24 +402,24 @@ namespace BelneLia.Hydraulics.Composition
             // Equal diameters create no fitting, and the loss factor stays 0.
             if (fromD > toD)
             {
-                obj = new SuddenContraction(fromD, toD, fromFS, toFS);
+                fitting = new SuddenContraction(fromD, toD, fromFS, toFS);
             }
             else if (fromD < toD)
             {
-                obj = new SuddenEnlargement(fromD, toD, fromFS, toFS);
+                fitting = new SuddenEnlargement(fromD, toD, fromFS, toFS);
             }
 
-            if (obj != null)
+            if (fitting != null)
             {
-                obj.MethodPackage = MethodType.TitaniumV1;
+                fitting.MethodPackage = MethodType.TitaniumV1;
             }
 
             double frictionFactor = 0.0;
-            if (obj != null)
+            if (fitting != null)
             {
                 double portArea = Math.PI * fromD * fromD * 0.25;
                 double fittingVelocity = fromFS.MassFlowrate.Value / portArea;
-                frictionFactor = obj.getKFactor(fromFS, fittingVelocity);
+                frictionFactor = fitting.getKFactor(fromFS, fittingVelocity);
             }
             return frictionFactor;
         }
