@@ -315,10 +315,10 @@ namespace BelneLia.Hydraulics.Composition
 		/// </param>
 		internal virtual void RestoreStreamFromFStream(GCHandle[][] gcRefMyFFace, GCHandle[][] gcRefMyFCell, int iPlac)
 		{
-			CCHM[] tmpComp = ComputationalDomain.MyComputationalGrid;
+			CCHM[] grid = ComputationalDomain.MyComputationalGrid;
 
 		    UnitOp myUnitOp = base.UnitOp as UnitOp;
-			int numberOfCell = tmpComp.GetUpperBound(0) + 1;
+			int numberOfCell = grid.GetUpperBound(0) + 1;
 			int numberOfPhases;
 			int port = 0;
 			for (int numberOfPorts = myUnitOp.NumberActivePorts(); port < numberOfPorts; port++ )
@@ -356,7 +356,7 @@ namespace BelneLia.Hydraulics.Composition
 						if (ComputationalDomain.MyComputationalGrid[iCell].mStream.NumberOfPhases == numberOfPhases
 							&& !ComputationalDomain.MyComputationalGrid[iCell].mStream.GetPhaseByID(numberOfPhases).MolecularWeight.IsUnknown)
 						{
-							molecularWeight = Math.Max(tmpComp[iCell].mStream.GetPhaseByID(numberOfPhases).MolecularWeight.Value, molecularWeight);
+							molecularWeight = Math.Max(grid[iCell].mStream.GetPhaseByID(numberOfPhases).MolecularWeight.Value, molecularWeight);
 						}
 					}
 					boundaryCondition[port].mFlowStream.NumberOfPhases = numberOfPhases;
@@ -366,18 +366,18 @@ namespace BelneLia.Hydraulics.Composition
 					// fallback. If neither exists, the extra phase is dropped again.
 					if (port == 0)
 					{
-					    tmpPhase = tmpComp[0].mStream.GetPhaseByType(PhaseType.Solid);
+					    tmpPhase = grid[0].mStream.GetPhaseByType(PhaseType.Solid);
 					    if (tmpPhase == null)
 					    {
-					        tmpPhase = tmpComp[0].mStream.GetPhaseByType(PhaseType.LiquidOrAqueous);
+					        tmpPhase = grid[0].mStream.GetPhaseByType(PhaseType.LiquidOrAqueous);
 					    }
 					}
 					else if (port == 1)
 					{
-						tmpPhase = tmpComp[tmpComp.GetUpperBound(0)].mStream.GetPhaseByType(PhaseType.Solid);
+						tmpPhase = grid[grid.GetUpperBound(0)].mStream.GetPhaseByType(PhaseType.Solid);
 					    if (tmpPhase == null)
 					    {
-					        tmpPhase = tmpComp[tmpComp.GetUpperBound(0)].mStream.GetPhaseByType(PhaseType.LiquidOrAqueous); 
+					        tmpPhase = grid[grid.GetUpperBound(0)].mStream.GetPhaseByType(PhaseType.LiquidOrAqueous); 
 					    }
 					}
 				    if (tmpPhase != null)
@@ -414,10 +414,10 @@ namespace BelneLia.Hydraulics.Composition
 			}
 			for (int iCell = 0; iCell < numberOfCell; iCell++)
 			{
-				numberOfPhases = tmpComp[iCell].MycSharpFluid.NPhases;
+				numberOfPhases = grid[iCell].MycSharpFluid.NPhases;
    				//DEPC_BEGIN_Transition_Solid
-				if (tmpComp[iCell].mStream.NumberOfPhases == (numberOfPhases - 1) && 
-                    tmpComp[iCell].MycSharpFluid.MyPhases[numberOfPhases - 1].mHoldUp > 1e-8)
+				if (grid[iCell].mStream.NumberOfPhases == (numberOfPhases - 1) && 
+                    grid[iCell].MycSharpFluid.MyPhases[numberOfPhases - 1].mHoldUp > 1e-8)
 				{
 					// A cell that gains a phase borrows its molecular weight from the nearest
 					// earlier cell that already has that many phases, or else from the nearest
@@ -426,58 +426,58 @@ namespace BelneLia.Hydraulics.Composition
 					int index;
 					for (index = iCell - 1; index >= 0; index--)
 					{
-						if (tmpComp[index].mStream.NumberOfPhases == numberOfPhases)
+						if (grid[index].mStream.NumberOfPhases == numberOfPhases)
 						{
-							molecularWeight = tmpComp[index].mStream.GetPhaseByID(numberOfPhases).MolecularWeight.Value;
+							molecularWeight = grid[index].mStream.GetPhaseByID(numberOfPhases).MolecularWeight.Value;
 							break;
 						}
 					}
 					if (molecularWeight == 0)
 					{
-						for (index = iCell + 1; index <= tmpComp.GetUpperBound(0); index++)
+						for (index = iCell + 1; index <= grid.GetUpperBound(0); index++)
 						{
-							if (tmpComp[index].mStream.NumberOfPhases == numberOfPhases)
+							if (grid[index].mStream.NumberOfPhases == numberOfPhases)
 							{
-								molecularWeight = tmpComp[index].mStream.GetPhaseByID(numberOfPhases).MolecularWeight.Value;
+								molecularWeight = grid[index].mStream.GetPhaseByID(numberOfPhases).MolecularWeight.Value;
 								break;
 							}
 						}
 					}
-					tmpComp[iCell].mStream.NumberOfPhases = numberOfPhases;
+					grid[iCell].mStream.NumberOfPhases = numberOfPhases;
 				    IPhase tmpPhase = null;
 					// If no neighbour was found, the molecular weight comes from phase 0 and the
 					// added phase is copied from the liquid/aqueous phase.
-					if (molecularWeight > 0 && index >= 0 && index <= tmpComp.GetUpperBound(0))
+					if (molecularWeight > 0 && index >= 0 && index <= grid.GetUpperBound(0))
 					{
-						tmpPhase = tmpComp[index].mStream.GetPhaseByType(PhaseType.Solid);
+						tmpPhase = grid[index].mStream.GetPhaseByType(PhaseType.Solid);
 					}
 					else
 					{
-						molecularWeight = tmpComp[iCell].mStream.GetPhaseByID(0).MolecularWeight.Value;
-					    tmpPhase = tmpComp[iCell].mStream.GetPhaseByType(PhaseType.LiquidOrAqueous);
+						molecularWeight = grid[iCell].mStream.GetPhaseByID(0).MolecularWeight.Value;
+					    tmpPhase = grid[iCell].mStream.GetPhaseByType(PhaseType.LiquidOrAqueous);
 					}
 
 				    if (tmpPhase != null)
 				    {
-				        tmpComp[iCell].mStream.SetPhaseValueByID(numberOfPhases, tmpPhase);
+				        grid[iCell].mStream.SetPhaseValueByID(numberOfPhases, tmpPhase);
 				        if (numberOfPhases == 2)
 				        {
 				            double totalMassFraction = 0;
 				            for (int i = 0; i < numberOfPhases; i++)
 				            {
-				                totalMassFraction += tmpComp[iCell].MycSharpFluid.MyPhases[i].EqMassFraction;
+				                totalMassFraction += grid[iCell].MycSharpFluid.MyPhases[i].EqMassFraction;
 				            }
-				           if (totalMassFraction > 1 && tmpComp[iCell].MycSharpFluid.MyPhases[0].EqMassFraction <= 1)
+				           if (totalMassFraction > 1 && grid[iCell].MycSharpFluid.MyPhases[0].EqMassFraction <= 1)
 				            {
-				                tmpComp[iCell].MycSharpFluid.MyPhases[1].EqMassFraction =
-				                    1 - tmpComp[iCell].MycSharpFluid.MyPhases[0].EqMassFraction;
+				                grid[iCell].MycSharpFluid.MyPhases[1].EqMassFraction =
+				                    1 - grid[iCell].MycSharpFluid.MyPhases[0].EqMassFraction;
 				            }
 				        }
-				        tmpComp[iCell].mStream.GetPhaseByID(numberOfPhases).MolecularWeight.Value = molecularWeight;
+				        grid[iCell].mStream.GetPhaseByID(numberOfPhases).MolecularWeight.Value = molecularWeight;
 				    }
 				    else
 				    {
-				        tmpComp[iCell].mStream.NumberOfPhases = numberOfPhases - 1;
+				        grid[iCell].mStream.NumberOfPhases = numberOfPhases - 1;
 				    }
 
 				}
@@ -485,18 +485,18 @@ namespace BelneLia.Hydraulics.Composition
 			    double diam;
 				// The diameter the solver returned is used when the cell's pinned handle is still
 				// allocated. Otherwise the grid's own diameter is used.
-				if (tmpComp[iCell].MyCompDomain is Face)
+				if (grid[iCell].MyCompDomain is Face)
 				{
-					diam = tmpComp[iCell].MyCompDomain.Diameter;
+					diam = grid[iCell].MyCompDomain.Diameter;
 
 					if (gcRefMyFFace[iPlac][iCell].IsAllocated)
 					{
 						diam = ((FFace) (gcRefMyFFace[iPlac][iCell].Target)).GetDiam();
 					}
 				}
-				else if (tmpComp[iCell].MyCompDomain is Cell)
+				else if (grid[iCell].MyCompDomain is Cell)
 				{
-					diam = tmpComp[iCell].MyCompDomain.Diameter;
+					diam = grid[iCell].MyCompDomain.Diameter;
 					if (gcRefMyFCell[iPlac][iCell].IsAllocated)
 					{
 						diam = ((FCell) (gcRefMyFCell[iPlac][iCell].Target)).GetDiam();
@@ -504,32 +504,32 @@ namespace BelneLia.Hydraulics.Composition
 				}
 				else
 				{
-					diam = tmpComp[iCell].MyCompDomain.Diameter;
+					diam = grid[iCell].MyCompDomain.Diameter;
 				}
 				double area = Math.PI * diam * diam / 4; // circular area of the pipe.
    
-				tmpComp[iCell].CopyStreamFromFStream(ref tmpComp[iCell].mStream, ref tmpComp[iCell].MycSharpFluid, area);
-				tmpComp[iCell].CopyInsulationFromInsulation(ref tmpComp[iCell].mInsulation,ref tmpComp[iCell].MyInsulation);
+				grid[iCell].CopyStreamFromFStream(ref grid[iCell].mStream, ref grid[iCell].MycSharpFluid, area);
+				grid[iCell].CopyInsulationFromInsulation(ref grid[iCell].mInsulation,ref grid[iCell].MyInsulation);
                 // For a pipe with heat transfer off, and always for a Source, the inner insulation
                 // temperature is set equal to the temperature of phase ID 1.
                 if (base.UnitOp is PipeSegment)
                 {
                     if (!(base.UnitOp as PipeSegment).HeatTransferOnOff)
                     {
-                        tmpComp[iCell].mInsulation.InsulationLayers[0].InternalTemperature.Value = tmpComp[iCell].mStream.GetPhaseByID(1).Temperature.Value;
+                        grid[iCell].mInsulation.InsulationLayers[0].InternalTemperature.Value = grid[iCell].mStream.GetPhaseByID(1).Temperature.Value;
                     }
                 }
                 else if (base.UnitOp is Source)
                 {
-                    tmpComp[iCell].mInsulation.InsulationLayers[0].InternalTemperature.Value =
-                        tmpComp[iCell].mStream.GetPhaseByID(1).Temperature.Value;
+                    grid[iCell].mInsulation.InsulationLayers[0].InternalTemperature.Value =
+                        grid[iCell].mStream.GetPhaseByID(1).Temperature.Value;
                 }
 
 				int regimeID = 0;
-				tmpComp[iCell].MyFCHM.MyFluid.GetFlowRegime(ref regimeID);
+				grid[iCell].MyFCHM.MyFluid.GetFlowRegime(ref regimeID);
 
 
-				tmpComp[iCell].mStream.FlowRegime = GetFlowRegimeIndicator(regimeID);
+				grid[iCell].mStream.FlowRegime = GetFlowRegimeIndicator(regimeID);
 			}
 		}
 

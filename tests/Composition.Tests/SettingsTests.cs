@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Composition.Tests
 {
-    /// <summary>Job 1: the solver's 35 settings and their handlers.</summary>
+    /// <summary>The solver's 35 settings and their handlers.</summary>
     public class SettingsTests
     {
         [Fact]

@@ -654,9 +654,9 @@ namespace BelneLia.Hydraulics.Framework {
 		internal int GetNumberPhases()
 		{
 			// The phase count is read from the native fluid, not from MyPhases.
-			int Dummy = 0;
-			this.MyFluidNested.GetNumberOfPhases(ref Dummy);
-			return Dummy;
+			int numberOfPhases = 0;
+			this.MyFluidNested.GetNumberOfPhases(ref numberOfPhases);
+			return numberOfPhases;
 		}//F
 		//=======================================================================================================
 		internal class component
