@@ -653,10 +653,7 @@ namespace BelneLia.Hydraulics.Composition
             {
                 throw new Exception(AHResources.Resources.FailedToDeallocateGlobalStore2);
             }
-            if (!this.mDisposed)
-            {
-                this.mDisposed = true;
-            }
+            this.mDisposed = true;
         }
 
         ~CompositionSolver()

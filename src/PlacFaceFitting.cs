@@ -251,9 +251,9 @@ namespace BelneLia.Hydraulics.Composition
                 UnitOpSolver aSolverUnitOp = this.UnitOp.SolverUnitOp;
 
                 // The grid's upper bound marks the last point, which is 1 on the two-point grid.
-                int NumberOfPointsAfterSolver = (aSolverUnitOp as UnitOpPlac).ComputationalDomain.MyComputationalGrid.GetUpperBound(0);
+                int lastPoint = (aSolverUnitOp as UnitOpPlac).ComputationalDomain.MyComputationalGrid.GetUpperBound(0);
                 (aSolverUnitOp as UnitOpPlac).ComputationalDomain[0].MyFCHM.BeginninOfGrid = true;
-                (aSolverUnitOp as UnitOpPlac).ComputationalDomain[NumberOfPointsAfterSolver].MyFCHM.EndOfGrid = true;
+                (aSolverUnitOp as UnitOpPlac).ComputationalDomain[lastPoint].MyFCHM.EndOfGrid = true;
                 (aSolverUnitOp as UnitOpPlac).ComputationalDomain.RestoreFCHM(gcHandleSummary[iPlac], FixedMDO, NPhases);
             }
             catch (Exception ex)

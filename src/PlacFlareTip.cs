@@ -25,12 +25,12 @@ namespace BelneLia.Hydraulics.Composition
         internal override void SetPressureDropEnum()
         {
             int iPressDropCnt = 3;
-            String[] tmpstr = new String[iPressDropCnt];
+            String[] methodNames = new String[iPressDropCnt];
             int[] iEnum = new int[iPressDropCnt];
             SpecificProperty.EnumValues myCorrSelection = new SpecificProperty.EnumValues();
-            tmpstr[0] = AHResources.Resources.PressureCurveCalc;
-            tmpstr[1] = AHResources.Resources.FFStatic;
-            tmpstr[2] = AHResources.Resources.FFTotal;
+            methodNames[0] = AHResources.Resources.PressureCurveCalc;
+            methodNames[1] = AHResources.Resources.FFStatic;
+            methodNames[2] = AHResources.Resources.FFTotal;
             iEnum[0] = (int)PF.MethodType.FittingData;
             // The display order (curve, static, total) differs from the numeric order, so index 1
             // maps to UserStaticF and index 2 to UserTotalF; keep each string paired with its enum
@@ -40,7 +40,7 @@ namespace BelneLia.Hydraulics.Composition
 
             for (int i = 0; i < iPressDropCnt; i++)
             {
-                myCorrSelection.Add(iEnum[i], tmpstr[i]);
+                myCorrSelection.Add(iEnum[i], methodNames[i]);
             }
             // The first entry, the pressure-curve calculation, is the default selection.
             mPressureDropCorr = new SpecificProperty.EnumProperty(myCorrSelection, iEnum[0]);
@@ -50,12 +50,12 @@ namespace BelneLia.Hydraulics.Composition
 
         internal override void BuildDataProperties()
         {
-            SpecificProperty.Properties myProperty = UnitOpSolverData as SpecificProperty.Properties;
+            SpecificProperty.Properties solverData = UnitOpSolverData as SpecificProperty.Properties;
             // Empties the list before refilling it, so repeated calls never leave duplicate
             // entries.
-            while (myProperty.Count > 0)
+            while (solverData.Count > 0)
             {
-                myProperty.Remove(myProperty.Count - 1);
+                solverData.Remove(solverData.Count - 1);
             }
 
             UnitOpSolverData.Add(mPressureDropCorr);

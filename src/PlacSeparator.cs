@@ -114,8 +114,7 @@ namespace BelneLia.Hydraulics.Composition
 			double FlashDrumDiameter = myseparator.Diameter.Value;										// Separator's Diameter
 			double FlashDrumLiquidLevelElevationFromBottom = myseparator.LiquidLevel.Value;	
 
-			double WaterTemperature = 0.0;//Setting values to be modified as per the unit op
-			WaterTemperature = 278.15;
+			double WaterTemperature = 278.15;//Setting values to be modified as per the unit op
 			int ic =0;
 			int NumberOfCell = 2;
 			int InletIndex = BelneLia.Hydraulics.Data.IntegerProperty.EMPTY;
