@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Composition.Tests
 {
-    /// <summary>The grids, their native records and the checks the solving jobs rest on.</summary>
+    /// <summary>The grids, their native records and the checks a solve rests on.</summary>
     public class GridTests
     {
         private static CCHM[] Grid(UnitOp u)

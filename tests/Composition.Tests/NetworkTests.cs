@@ -7,7 +7,7 @@ using static BelneLia.Hydraulics.Framework.PortDirectionEnum;
 
 namespace Composition.Tests
 {
-    /// <summary>The framework rules the jobs rest on.</summary>
+    /// <summary>The framework rules the solver rests on.</summary>
     public class NetworkTests
     {
         private static readonly Component[] C = TestNet.Comps;
